@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.Tilemaps;
+
+public class BreakoutTIlegrid : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}
