@@ -220,6 +220,7 @@ public class ComputerLockNavigation : MonoBehaviour
 
     public void UnlockSprite()
     {
+        lockSr.sprite = unlockSprite;
     }
 
     public void LoadNextLevel()

@@ -349,7 +349,7 @@ public class GameMenuManager : MonoBehaviour
                 }
 
                 // Bouncy overshoot (EaseOutBack)
-                float scaleFactor = Utility.EaseOutBack(t, overshoot: 1.7f);
+                float scaleFactor = Utility.EaseOutBack(t, 1.7f);
 
                 // Build target scale from initial scale (X,Y from initialScale, Z=0)
                 Vector3 targetScale = Vector3.one * scaleFactor * item.initalScale;

@@ -7,14 +7,6 @@ using static Unity.VisualScripting.Metadata;
 
 
 
-[Serializable]
-public enum WinConditionRequirements
-{
-    Win_SPECIFIC_LOCKSPOTS,
-    Win_ANY_LOCKSPOTS,
-    Win_CUSTOM_AndFillAllLockspots,
-}
-
 public class WinConfigurations : MonoBehaviour
 {
     public WinConfiguration[] winConditions;
