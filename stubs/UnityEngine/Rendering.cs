@@ -1,5 +1,6 @@
 // Stand-in for the game engine's rendering, animation and sound: these hold what they are given so a run
 // can read them (nothing is drawn or heard). Camera maps screen points to the world for an orthographic view.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -166,10 +167,13 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f, pitch = 1f;
         public bool loop, playOnAwake;
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = clip != null;
-        public void Stop() => isPlaying = false;
-        public void Pause() => isPlaying = false;
+        [NonSerialized] bool playing;
+        [NonSerialized] double startedAt;
+        /// <summary>A looping source plays until stopped; another one for its clip's length at its pitch.</summary>
+        public bool isPlaying => playing && clip != null && (loop || Engine.time - startedAt < clip.length / Mathf.Max(0.01f, Mathf.Abs(pitch)));
+        public void Play() { playing = true; startedAt = Engine.time; }
+        public void Stop() => playing = false;
+        public void Pause() => playing = false;
     }
 
     public class Camera : Behaviour

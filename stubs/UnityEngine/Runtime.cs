@@ -104,7 +104,13 @@ namespace UnityEngine
     public static class Application
     {
         public static int targetFrameRate { get; set; } = -1;
-        public static string persistentDataPath { get; internal set; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "engine-standin");
+        static string dataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "engine-standin");
+        /// <summary>A folder that exists, as the engine's does.</summary>
+        public static string persistentDataPath
+        {
+            get { System.IO.Directory.CreateDirectory(dataPath); return dataPath; }
+            internal set => dataPath = value;
+        }
     }
 
     public static class Debug
