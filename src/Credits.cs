@@ -94,6 +94,7 @@ public class Credits : MonoBehaviour
             if (SaveManager.keyComputer && SaveManager.keyPhone && SaveManager.keyRobot && SaveManager.keyGameboy)
             {
                 SaveManager.reachedCredits = true;
+                SaveManager.SaveNow();
                 SteamIntergration.UnlockAchievement("Game_Complete");
             }
             else

@@ -19,6 +19,7 @@ public class EndingCutscene : MonoBehaviour
         // The secret ending flag and the achievement are set on destroy, so they apply only once
         // the cutscene object is torn down.
         SaveManager.secretEnding = true;
+        SaveManager.SaveNow();
 
         SteamIntergration.UnlockAchievement("Bad_Hardware");
     }
