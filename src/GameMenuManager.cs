@@ -171,11 +171,13 @@ public class GameMenuManager : MonoBehaviour
     public void SliderVolume_ChangeValue()
     {
         SaveManager.soundVolume = volumeSlider.value;
+        SaveManager.SaveNow();
     }
 
     public void SliderMusic_ChangeValue()
     {
         SaveManager.musicVolume = musicSlider.value;
+        SaveManager.SaveNow();
     }
 
     public void Button_MenuTitle()
@@ -216,6 +218,7 @@ public class GameMenuManager : MonoBehaviour
     public void Button_ToggleVSync(int joltDirection)
     {
         SetVSync(!SaveManager.vSyncOn);
+        SaveManager.SaveNow();
         if (joltDirection == (int)DialogueJoltType.Left)
         {
             vSyncJolt.SetTrigger("Left");
@@ -245,6 +248,7 @@ public class GameMenuManager : MonoBehaviour
     public void Button_ToggleFullscreen(int joltDirection)
     {
         SetFullscreen(!SaveManager.fullscreen);
+        SaveManager.SaveNow();
         if (joltDirection == (int)DialogueJoltType.Left)
         {
             fullscreenJolt.SetTrigger("Left");

@@ -130,6 +130,7 @@ public sealed class Scene
     public World GameScene(params GameObject[] roomPrefabs)
     {
         var w = new World();
+        UnityEngine.SceneManagement.SceneManager.LoadScene("GameScene");   // MusicManager reads the scene's name
         var sounds = new System.Collections.Generic.List<string>(GameSounds);
         var loops = Array.ConvertAll(MusicLoops, n => (n, LoopCategory.LOOP_MUSIC));
         Audio(sounds.ToArray(), loops);
