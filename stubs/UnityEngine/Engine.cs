@@ -48,6 +48,8 @@ namespace UnityEngine
         /// <summary>Advances one frame of <paramref name="deltaTime"/> seconds.</summary>
         public static void Frame(float deltaTime = 1f / 60f)
         {
+            // What the host destroyed between frames (an animation event, say) goes at the end of that frame.
+            RunDestroys();
             Time.deltaTime = deltaTime;
             time += deltaTime;
             Time.frameCount++;
@@ -62,8 +64,13 @@ namespace UnityEngine
             ForEach("LateUpdate");
             GUI.labels.Clear();
             ForEach("OnGUI");
-            foreach (var d in destroys.Where(d => d.at <= time + 1e-6).ToList()) { destroys.Remove(d); DestroyNow(d.obj); }
+            RunDestroys();
             Input.EndFrame();
+        }
+
+        static void RunDestroys()
+        {
+            foreach (var d in destroys.Where(d => d.at <= time + 1e-6).ToList()) { destroys.Remove(d); DestroyNow(d.obj); }
         }
 
         public static void Frames(int count, float deltaTime = 1f / 60f)
