@@ -640,10 +640,7 @@ public class GhostTrail : MonoBehaviour
 			color.a *= initalScale;
 			for (int j = 0; j < spriteChildren.Count; j++)
 			{
-				// The decrease adds up across the loop (0, then j more each step), so later copies
-				// fade faster than in OnEnable, where each copy subtracts only k * trailDecay from
-				// the base.
-				color.a -= trailDecay * (float)j;
+				color.a -= (j > 0) ? trailDecay : 0f;
 				if (color.a < 0f)
 				{
 					color.a = 0f;
@@ -658,7 +655,7 @@ public class GhostTrail : MonoBehaviour
 			color2.a *= initalScale;
 			for (int k = 0; k < spriteChildren.Count; k++)
 			{
-				color2.a -= trailDecay * (float)k;
+				color2.a -= (k > 0) ? trailDecay : 0f;
 				if (color2.a < 0f)
 				{
 					color2.a = 0f;

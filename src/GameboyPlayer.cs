@@ -188,7 +188,7 @@ public class GameboyPlayer : MonoBehaviour
             stepAnimationTracked = stepAnimationTime + 1f;
             sr.sprite = sprite_inAir;
             // Coyote time drains in the air; jumping stays allowed while it is positive.
-            coyoteCounter -= Time.deltaTime;
+            if (coyoteCounter > 0f) coyoteCounter -= Time.deltaTime;
         }
 
         if (Input.GetKeyDown(KeyCode.Z) || Input.GetKeyDown(KeyCode.X) || Input.GetKeyDown(KeyCode.C) || Input.GetKeyDown(KeyCode.Space) || Input.GetKeyDown(KeyCode.W))
