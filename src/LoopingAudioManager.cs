@@ -87,9 +87,14 @@ public class LoopingAudioManager : MonoBehaviour
         }
     }
 
-    // A new fade starts from the current level, so a fade in progress turns around where it is.
+    // A new fade starts from the current level, so a fade in progress turns around where it is; a call
+    // repeating the fade under way (callers that ask every frame) keeps its pace.
     private void StartFade(Loop loop, float target, float fadeTime)
     {
+        if (fadeTime > 0f && target == loop.target)
+        {
+            return;
+        }
         loop.target = target;
         if (fadeTime <= 0f)
         {
