@@ -243,7 +243,7 @@ public class LinePuzzle_Phone : ZoomedInterface
         LoopingAudioManager.Singleton.DisableLoop("Phone_LoopLow", 0.05f);
         LoopingAudioManager.Singleton.DisableLoop("Phone_LoopHigh", 0.05f);
         LoopingAudioManager.Singleton.DisableLoop("Phone_LoopBass", 0.05f);
-        LoopingAudioManager.Singleton.DisableLoop("Phone_LoopMagic", 0.05f);
+        LoopingAudioManager.Singleton.DisableLoop("Phone_LoopCave", 0.05f);
         LoopingAudioManager.Singleton.DisableLoop("Wind", 0.05f);
 
     }

@@ -75,6 +75,7 @@ public class PianoKey : MonoBehaviour
         else                
             gameObject.layer = worldButtonLayer;
 
+        if (!Input.GetMouseButton(0)) pressed = false;
         if (pressed || pressedViaLetters)
         {
             sr.sprite = pressSprite;

@@ -107,6 +107,9 @@ namespace UnityEngine.Events
     {
         public Object target;
         public string methodName;
+        // The static int argument the inspector can give a call, when one is set.
+        public bool hasIntArgument;
+        public int intArgument;
     }
 
     [Serializable]
@@ -116,15 +119,17 @@ namespace UnityEngine.Events
 
         public int GetPersistentEventCount() => persistentCalls.Count;
         public void AddPersistentListener(Object target, string methodName) => persistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+        public void AddPersistentListener(Object target, string methodName, int intArgument) => persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, hasIntArgument = true, intArgument = intArgument });
 
         protected void InvokePersistent(object[] args)
         {
             foreach (var call in persistentCalls.ToArray())
             {
                 if (call.target == null) continue;
-                var method = call.target.GetType().GetMethod(call.methodName, BindingFlags.Public | BindingFlags.Instance, null, Array.ConvertAll(args, a => a.GetType()), null)
+                var callArgs = call.hasIntArgument ? new object[] { call.intArgument } : args;
+                var method = call.target.GetType().GetMethod(call.methodName, BindingFlags.Public | BindingFlags.Instance, null, Array.ConvertAll(callArgs, a => a.GetType()), null)
                     ?? call.target.GetType().GetMethod(call.methodName, BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
-                try { method.Invoke(call.target, method.GetParameters().Length == 0 ? null : args); }
+                try { method.Invoke(call.target, method.GetParameters().Length == 0 ? null : callArgs); }
                 catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
             }
         }
