@@ -107,6 +107,7 @@ namespace UnityEngine.Events
     {
         public Object target;
         public string methodName;
+        // The static int argument the inspector can give a call, when one is set.
         public bool hasIntArgument;
         public int intArgument;
     }
