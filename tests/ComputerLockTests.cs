@@ -3,74 +3,65 @@ using Xunit;
 
 public class ComputerLockTests
 {
-    /// <summary>A computer with two levels, each a 2x2 lock with code 0, 3.</summary>
-    static (ComputerMonitor monitor, Scene.World world) Computer(Scene scene)
+    [Fact]
+    public void SavedLevelSpawnsAWrongCodeBlocksAndARightOneWrapsToTheFirst()
     {
-        var world = scene.GameScene(scene.Room("Room0"));
-        var monitor = scene.Add<ComputerMonitor>("Computer");
-        monitor.gameplayObject = scene.Obj("Gameplay", monitor.gameObject);
-        monitor.worldUiButton = scene.Obj("Button", monitor.gameObject);
-        monitor.camera = scene.Obj("MonitorCamera", monitor.gameplayObject).transform;
-        monitor.levelSpawnPoint = scene.Obj("Spawn", monitor.gameplayObject).transform;
-        monitor.cameraSize = 1f;
-        monitor.levels = new GameObject[2];
+        var s = new Scene();
+        s.GameScene(s.Room("Room0"));
+        var m = s.Add<ComputerMonitor>("Computer");
+        m.gameplayObject = s.Obj("Gameplay", m.gameObject);
+        m.worldUiButton = s.Obj("Button", m.gameObject);
+        m.camera = s.Obj("MonitorCamera", m.gameplayObject).transform;
+        m.levelSpawnPoint = s.Obj("Spawn", m.gameplayObject).transform;
+        m.cameraSize = 1f;
+        m.levels = new GameObject[2];
         for (int l = 0; l < 2; l++)
         {
-            var level = scene.Prefab("Level" + l);
+            // A 2x2 lock with code 0, 3.
+            var level = m.levels[l] = s.Prefab("Level" + l);
             var nav = level.AddComponent<ComputerLockNavigation>();
             level.AddComponent<Animator>();
             nav.buttons = new SpriteRenderer[4];
             for (int i = 0; i < 4; i++)
-            {
-                var holder = scene.Obj("Holder" + i, level);
-                holder.AddComponent<Animator>();
-                nav.buttons[i] = scene.Obj("Button" + i, holder).AddComponent<SpriteRenderer>();
-                nav.buttons[i].gameObject.AddComponent<Animator>();
-            }
-            nav.entryChips = new SpriteRenderer[2];
-            for (int i = 0; i < 2; i++)
-            {
-                nav.entryChips[i] = scene.Obj("Chip" + i, level).AddComponent<SpriteRenderer>();
-                nav.entryChips[i].gameObject.AddComponent<Animator>();
-            }
-            nav.lockSr = scene.Obj("Lock", level).AddComponent<SpriteRenderer>();
-            nav.lockSr.gameObject.AddComponent<Animator>();
-            nav.unlockSprite = Scene.Sprite();
-            nav.correctCode = new[] { 0, 3 };
-            nav.resetTime = 1;
-            nav.wrongColour = Color.red;
-            nav.onColour = Color.green;
-            nav.offColour = Color.black;
-            monitor.levels[l] = level;
+                nav.buttons[i] = s.Obj("Button", s.Add<Animator>("Holder", level).gameObject).AddComponent<SpriteRenderer>();
+            nav.entryChips = new[] { s.Add<SpriteRenderer>("Chip", level), s.Add<SpriteRenderer>("Chip", level) };
+            nav.lockSr = s.Add<SpriteRenderer>("Lock", level);
+            foreach (var sr in level.GetComponentsInChildren<SpriteRenderer>(true)) sr.gameObject.AddComponent<Animator>();
+            (nav.unlockSprite, nav.correctCode, nav.resetTime, nav.wrongColour) = (Scene.Sprite(), new[] { 0, 3 }, 1, Color.red);
         }
-        scene.Play();
+        SaveManager.computerLevelIndex = 1;
+        s.Play();
         Scene.Frames(2);
-        return (monitor, world);
-    }
-
-    static ComputerLockNavigation Lock(ComputerMonitor monitor) => monitor.levelSpawnPoint.GetComponentInChildren<ComputerLockNavigation>();
-
-    [Fact]
-    public void RightCodeFromTheKeyboardUnlocksAndLoadsTheNextLevel()
-    {
-        var scene = new Scene();
-        var (monitor, world) = Computer(scene);
-        monitor.Enter();
+        m.Enter();
         Scene.Frames();
-        var first = Lock(monitor);
-        Assert.Equal(monitor.levels[0].name + "(Clone)", first.name);
+        var last = m.levelSpawnPoint.GetComponentInChildren<ComputerLockNavigation>();
+        Assert.Equal("Level1(Clone)", last.name);
 
-        Scene.Tap(KeyCode.Space);   // 0
-        Scene.Tap(KeyCode.S);       // to 2
-        Scene.Tap(KeyCode.D);       // to 3
-        Scene.Tap(KeyCode.Z);       // 3
-        Assert.Contains("Unlock", first.lockSr.GetComponent<Animator>().triggers);
-        first.UnlockSprite();
-        Assert.Same(first.unlockSprite, first.lockSr.sprite);
+        var room = s.Add<ComputerGameRoom>("GameRoom", last.gameObject, new Vector3(5, 3));
+        var player = s.Add<BoxCollider2D>("Player", last.gameObject);
+        player.gameObject.AddComponent<GameboyPlayer>().enabled = false;
+        room.SendMessage("OnTriggerEnter2D", player);
+        Assert.Equal(new Vector2(5, 3), (Vector2)m.camera.position);
+
+        Scene.Tap(KeyCode.Space);
+        Scene.Tap(KeyCode.Space);
+        Assert.Contains("Shake", last.GetComponent<Animator>().triggers);
+        Scene.Tap(KeyCode.Space);
+        Assert.Equal(Color.red, last.entryChips[0].color);
+        Engine.Run(1f);
+        Assert.Equal(last.offColour, last.entryChips[0].color);
+
+        Scene.Tap(KeyCode.Space);
+        Scene.Tap(KeyCode.S);
+        Scene.Tap(KeyCode.D);
+        Scene.Tap(KeyCode.Z);
+        Assert.Contains("Unlock", last.lockSr.GetComponent<Animator>().triggers);
+        last.SendMessage("UnlockSprite");
+        Assert.Same(last.unlockSprite, last.lockSr.sprite);
 
         Engine.Run(3f);
-        Assert.Equal(1, SaveManager.computerLevelIndex);
-        Assert.True(first == null);
-        Assert.Equal(monitor.levels[1].name + "(Clone)", Lock(monitor).name);
+        Assert.Equal(0, SaveManager.computerLevelIndex);
+        Assert.True(last == null);
+        Assert.Equal("Level0(Clone)", m.levelSpawnPoint.GetComponentInChildren<ComputerLockNavigation>().name);
     }
 }

@@ -101,12 +101,18 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.Events
 {
-    /// <summary>A listener a scene wires (target and method name); the host adds it through AddPersistentListener.</summary>
+    public enum PersistentListenerMode { EventDefined, Void, Object, Int, Float, String, Bool }
+
+    /// <summary>A listener a scene wires (target, method name, and an Int or Object argument that replaces the
+    /// event's); the host adds it through AddPersistentListener.</summary>
     [Serializable]
     public class PersistentCall
     {
         public Object target;
         public string methodName;
+        public PersistentListenerMode mode;
+        public int intArgument;
+        public Object objectArgument;
     }
 
     [Serializable]
@@ -116,15 +122,18 @@ namespace UnityEngine.Events
 
         public int GetPersistentEventCount() => persistentCalls.Count;
         public void AddPersistentListener(Object target, string methodName) => persistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+        public void AddPersistentListener(Object target, string methodName, int argument) => persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, mode = PersistentListenerMode.Int, intArgument = argument });
+        public void AddPersistentListener(Object target, string methodName, Object argument) => persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, mode = PersistentListenerMode.Object, objectArgument = argument });
 
         protected void InvokePersistent(object[] args)
         {
             foreach (var call in persistentCalls.ToArray())
             {
                 if (call.target == null) continue;
-                var method = call.target.GetType().GetMethod(call.methodName, BindingFlags.Public | BindingFlags.Instance, null, Array.ConvertAll(args, a => a.GetType()), null)
+                var given = call.mode == PersistentListenerMode.Int ? new object[] { call.intArgument } : call.mode == PersistentListenerMode.Object ? new object[] { call.objectArgument } : args;
+                var method = call.target.GetType().GetMethod(call.methodName, BindingFlags.Public | BindingFlags.Instance, null, Array.ConvertAll(given, a => a.GetType()), null)
                     ?? call.target.GetType().GetMethod(call.methodName, BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
-                try { method.Invoke(call.target, method.GetParameters().Length == 0 ? null : args); }
+                try { method.Invoke(call.target, method.GetParameters().Length == 0 ? null : given); }
                 catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
             }
         }
