@@ -27,7 +27,6 @@ namespace UnityEngine
             public MonoBehaviour target;
             public string method;
             public double at;
-            public float repeat;
         }
 
         // ---- host side ----
@@ -189,14 +188,14 @@ namespace UnityEngine
             {
                 if (!invokes.Contains(inv) || inv.at > time + 1e-6) continue;
                 if (inv.target.destroyed) { invokes.Remove(inv); continue; }
-                if (inv.repeat > 0f) inv.at += inv.repeat; else invokes.Remove(inv);
+                invokes.Remove(inv);
                 Call(inv.target, inv.method);
             }
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var co = new Coroutine { owner = owner, routine = routine };
+            var co = new Coroutine { owner = owner };
             if (!owner.go.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");

@@ -6,7 +6,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
     public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4 }
     public enum RigidbodyInterpolation2D { None, Interpolate, Extrapolate }
     public enum CollisionDetectionMode2D { Discrete, Continuous }
@@ -14,7 +13,6 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public Vector2 linearVelocity;
-        public RigidbodyType2D bodyType;
         public RigidbodyConstraints2D constraints;
         public RigidbodyInterpolation2D interpolation;
         public CollisionDetectionMode2D collisionDetectionMode;
@@ -25,14 +23,13 @@ namespace UnityEngine
 
         internal void Step(float dt)
         {
-            if (simulated && bodyType != RigidbodyType2D.Static) transform.position += (Vector3)(linearVelocity * dt);
+            if (simulated) transform.position += (Vector3)(linearVelocity * dt);
         }
     }
 
     public abstract class Collider2D : Behaviour
     {
         public Vector2 offset;
-        public bool isTrigger;
         internal abstract Vector2 LocalSize { get; }
         public Bounds bounds
         {
@@ -42,7 +39,7 @@ namespace UnityEngine
                 return new Bounds(transform.TransformPoint(offset), new Vector3(Mathf.Abs(LocalSize.x * s.x), Mathf.Abs(LocalSize.y * s.y), 0f));
             }
         }
-        public virtual bool OverlapPoint(Vector2 point)
+        public bool OverlapPoint(Vector2 point)
         {
             Bounds b = bounds;
             return point.x >= b.min.x && point.x <= b.max.x && point.y >= b.min.y && point.y <= b.max.y;
@@ -53,13 +50,6 @@ namespace UnityEngine
     {
         public Vector2 size = Vector2.one;
         internal override Vector2 LocalSize => size;
-    }
-
-    public class CircleCollider2D : Collider2D
-    {
-        public float radius = 0.5f;
-        internal override Vector2 LocalSize => new Vector2(radius * 2f, radius * 2f);
-        public override bool OverlapPoint(Vector2 point) => Vector2.Distance(point, bounds.center) <= bounds.extents.x;
     }
 
     public struct ContactPoint2D

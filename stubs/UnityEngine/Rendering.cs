@@ -76,7 +76,7 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
+        public bool flipX;
         public SpriteMaskInteraction maskInteraction;
         public override Bounds localBounds => sprite == null ? base.localBounds : sprite.bounds;
     }
@@ -111,8 +111,7 @@ namespace UnityEngine
 
     public static class Graphics
     {
-        public static int blitCount;
-        public static void Blit(Texture source, RenderTexture dest, Material mat) { blitCount++; }
+        public static void Blit(Texture source, RenderTexture dest, Material mat) { }
     }
 
     public static class Gizmos
@@ -166,14 +165,13 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1f, pitch = 1f;
-        public bool loop, playOnAwake;
+        public bool loop;
         [NonSerialized] bool playing;
         [NonSerialized] double startedAt;
         /// <summary>A looping source plays until stopped; another one for its clip's length at its pitch.</summary>
         public bool isPlaying => playing && clip != null && (loop || Engine.time - startedAt < clip.length / Mathf.Max(0.01f, Mathf.Abs(pitch)));
         public void Play() { playing = true; startedAt = Engine.time; }
         public void Stop() => playing = false;
-        public void Pause() => playing = false;
     }
 
     public class Camera : Behaviour
@@ -181,7 +179,6 @@ namespace UnityEngine
         public bool orthographic = true;
         public float orthographicSize = 5f;
         public RenderTexture targetTexture;
-        public Color backgroundColor;
         float? fixedAspect;
 
         public static Camera main
@@ -210,7 +207,5 @@ namespace UnityEngine
             float x = Vector3.Dot(d, transform.right), y = Vector3.Dot(d, transform.up);
             return new Vector3((x / (2f * orthographicSize * aspect) + 0.5f) * pixelWidth, (y / (2f * orthographicSize) + 0.5f) * pixelHeight, Vector3.Dot(d, transform.forward));
         }
-
-        public Vector3 ViewportToWorldPoint(Vector3 v) => ScreenToWorldPoint(new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z));
     }
 }
