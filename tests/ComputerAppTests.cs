@@ -7,12 +7,12 @@ using Xunit;
 
 public class ComputerAppTests
 {
-    /// <summary>The game scene, whose audio managers (the last to wake) also hold these sounds and loops.</summary>
+    /// <summary>The game scene, whose audio managers also hold these sounds and loops.</summary>
     static Scene New(string[] sounds, params string[] loops)
     {
         var s = new Scene();
         s.GameScene(s.Room("Room0"));
-        s.Audio(Scene.GameSounds.Concat(sounds).ToArray(), Scene.MusicLoops.Concat(loops).Select(n => (n, LoopCategory.LOOP_MUSIC)).ToArray());
+        s.MoreAudio(sounds, loops);
         return s;
     }
 
@@ -20,15 +20,6 @@ public class ComputerAppTests
     {
         g.AddComponent<BoxCollider2D>();
         return g.AddComponent<WorldUIButton>().onPress;
-    }
-
-    static void Click(Component c)
-    {
-        Scene.MouseAt(c.transform.position);
-        Engine.PressMouse();
-        Engine.Frame();
-        Engine.ReleaseMouse();
-        Engine.Frame();
     }
 
     [Fact]
@@ -51,12 +42,12 @@ public class ComputerAppTests
         Assert.True(Scene.LoopPlaying("Pad"));
         Assert.False(files.gameObject.activeSelf || m.backButton.activeSelf);
 
-        Click(icon.transform);
+        Scene.Click(icon.transform.position);
         Engine.Run(0.5f);
         Assert.True(files.gameObject.activeSelf && m.backButton.activeSelf && Scene.LoopPlaying("Bass"));
         Assert.False(home.gameObject.activeSelf || Scene.LoopPlaying("Pad"));
 
-        Click(m.backButton.transform);
+        Scene.Click(m.backButton.transform.position);
         Assert.True(home.gameObject.activeSelf);
         Assert.False(files.gameObject.activeSelf || m.backButton.activeSelf);
     }
@@ -77,7 +68,7 @@ public class ComputerAppTests
         s.Play();
         Scene.Frames();
         var cell = app.rows[0].rowElements[1];
-        Click(cell);
+        Scene.Click(cell.transform.position);
         Assert.Equal(Color.green, cell.color);
 
         Engine.Run(0.1f);
@@ -119,26 +110,26 @@ public class ComputerAppTests
         Button(key.gameObject).AddPersistentListener(key, nameof(key.Collect));
         s.Play();
         Scene.Frames();
-        Click(key);
+        Scene.Click(key.transform.position);
         Assert.True(key.gameObject.activeSelf);
 
-        Click(app.buttons[0]);
+        Scene.Click(app.buttons[0].transform.position);
         Watch(app);
-        Click(app.buttons[1]);
+        Scene.Click(app.buttons[1].transform.position);
         Assert.True(Scene.SoundPlayed("ColourBlip_Lose"));
         Assert.Contains("Shake", app.cageAnimator.triggers);
 
-        Click(app.buttons[0]);
+        Scene.Click(app.buttons[0].transform.position);
         for (int round = 2; round <= 3; round++)
         {
             var sequence = Watch(app);
             Assert.Equal(round, sequence.Count);
-            foreach (int b in sequence) Click(app.buttons[b]);
+            foreach (int b in sequence) Scene.Click(app.buttons[b].transform.position);
         }
         Assert.True(app.cageAnimator.GetBool("Shaking"));
         Engine.Run(0.6f);
         Assert.True(SaveManager.keyCageBrokenComputer && app.cageAnimator.GetBool("Broken"));
-        Click(key);
+        Scene.Click(key.transform.position);
         Assert.True(SaveManager.keyComputer);
         Assert.False(key.gameObject.activeSelf);
     }
@@ -185,7 +176,7 @@ public class ComputerAppTests
         Engine.ReleaseKey(KeyCode.D);
         Assert.Equal(6.91f, g.paddle.transform.localPosition.x, 3);
 
-        Click(launch);
+        Scene.Click(launch.transform.position);
         Assert.Equal(5f, rb.linearVelocity.magnitude, 3);
         Assert.InRange(Mathf.Abs(rb.linearVelocity.x / rb.linearVelocity.y), 0.2f, 0.4f);
         Assert.False(look.enabled);
@@ -208,7 +199,7 @@ public class ComputerAppTests
         Assert.NotNull(bricks.GetTile(cell));
         Assert.False(Scene.LoopPlaying("Breakout_Layer1"));
 
-        Click(launch);
+        Scene.Click(launch.transform.position);
         stone = g.GetComponentInChildren<StoneBlocker>();
         var hit = new Collision2D { collider = stone.GetComponent<Collider2D>() };
         Hit(hit);

@@ -5,14 +5,6 @@ using Xunit;
 public class GadgetTests
 {
     // Adds to the game scene's sounds and loops.
-    static void More(Scene s, string[] sounds, params string[] loops)
-    {
-        var g = s.root.GetComponentInChildren<AudioManager>(true).soundGroups[0];
-        g.sounds = g.sounds.Concat(sounds.Select(n => new Sound { name = n, clips = new[] { Scene.Clip(n) }, volume = 1, pitch = 1 })).ToArray();
-        var l = s.root.GetComponentInChildren<LoopingAudioManager>(true).loopingSoundGroups[0];
-        l.sounds = l.sounds.Concat(loops.Select(n => new LoopingSound { name = n, clip = Scene.Clip(n), volume = 1 })).ToArray();
-    }
-
     static GameObject Button(GameObject g, UnityEngine.Object target, string method, int arg = -1)
     {
         g.AddComponent<BoxCollider2D>().size = Vector2.one * 0.5f;
@@ -20,15 +12,6 @@ public class GadgetTests
         if (arg < 0) e.AddPersistentListener(target, method);
         else e.AddPersistentListener(target, method, arg);
         return g;
-    }
-
-    static void Click(float x, float y)
-    {
-        Scene.MouseAt(new Vector3(x, y));
-        Engine.PressMouse();
-        Engine.Frame();
-        Engine.ReleaseMouse();
-        Engine.Frame();
     }
 
     static int Playing(string clip) =>
@@ -40,7 +23,7 @@ public class GadgetTests
     static LinePuzzle_Phone Phone(Scene s)
     {
         s.GameScene(s.Room("Room0"));
-        More(s, new[] { "PhoneTapRow2", "PhoneWinRow2", "Phone_PressSpindown" },
+        s.MoreAudio(new[] { "PhoneTapRow2", "PhoneWinRow2", "Phone_PressSpindown" },
             "Wind", "Phone_LoopCave", "Phone_LoopMagic", "Phone_LoopLow", "Phone_LoopHigh", "Phone_LoopBass");
         var phone = s.Add<LinePuzzle_Phone>();
         var play = phone.gameplayObject = s.Obj("Gameplay", phone.gameObject);
@@ -78,12 +61,12 @@ public class GadgetTests
         var s = new Scene();
         var phone = Phone(s);
         var (left, right) = (phone.columns[0], phone.columns[1]);
-        Click(0, 0);
-        Click(-1, 1); // left column, row 2
+        Scene.Click(new Vector3(0, 0));
+        Scene.Click(new Vector3(-1, 1)); // left column, row 2
         Assert.True(Scene.SoundPlayed("PhoneTapRow2"));
         Engine.Run(1f);
         Assert.Equal(1f, left.indicator.position.y, 3);
-        Click(1, 0); // right column, row 1: all right, so both lock
+        Scene.Click(new Vector3(1, 0)); // right column, row 1: all right, so both lock
         Assert.True(Scene.SoundPlayed("Phone_PressSpindown"));
         Assert.False(left.canBeInteractedWith || right.canBeInteractedWith);
 
@@ -97,7 +80,7 @@ public class GadgetTests
         Engine.Run(0.5f);
         Assert.True(Scene.LoopPlaying("Phone_LoopMagic"));
 
-        Click(0, -1.6f); // the key
+        Scene.Click(new Vector3(0, -1.6f)); // the key
         Assert.True(SaveManager.keyPhone && !phone.gameplayObject.transform.Find("Key").gameObject.activeSelf);
         Engine.Run(0.5f);
         Assert.True(Scene.LoopPlaying("Wind") && !Scene.LoopPlaying("Phone_LoopMagic"));
@@ -108,10 +91,10 @@ public class GadgetTests
     {
         var s = new Scene();
         var phone = Phone(s);
-        Click(0, 0);
-        Click(0, 1.6f); // the stone jiggles
+        Scene.Click(new Vector3(0, 0));
+        Scene.Click(new Vector3(0, 1.6f)); // the stone jiggles
         Assert.Contains("Jiggle", phone.stoneAnimator.triggers);
-        Click(0, -1.6f); // the key before the stone opened
+        Scene.Click(new Vector3(0, -1.6f)); // the key before the stone opened
         Assert.False(SaveManager.keyPhone);
         Assert.True(Scene.LoopPlaying("Phone_LoopCave"));
 
@@ -120,10 +103,10 @@ public class GadgetTests
         Assert.False(Scene.LoopPlaying("Phone_LoopCave"));
 
         SaveManager.keyStoneHasOpened = true;
-        Click(0, 0);
+        Scene.Click(new Vector3(0, 0));
         Assert.Contains("HasOpened", phone.stoneAnimator.triggers);
         Assert.All(phone.columns, c => Assert.True(c.IsCorrectIndex() && !c.canBeInteractedWith && Shown(c) == Color.green));
-        Click(0, -1.6f);
+        Scene.Click(new Vector3(0, -1.6f));
         Assert.True(SaveManager.keyPhone);
     }
 
@@ -187,7 +170,7 @@ public class GadgetTests
     static (PianoKeyParent, PianoKey[]) Piano(Scene s)
     {
         s.GameScene(s.Room("Room0"));
-        More(s, new[] { "W0", "W11", "B0", "B7", "Spot" });
+        s.MoreAudio(new[] { "W0", "W11", "B0", "B7", "Spot" });
         var piano = s.Add<PianoKeyParent>();
         var keys = Enumerable.Range(0, 20).Select(i => Key(s, piano.gameObject, i < 12 ? "W" + i : "B" + (i - 12), i * 0.6f - 5)).ToArray();
         piano.whiteKeys = keys.Take(12).Select(k => k.gameObject).ToArray();
@@ -213,10 +196,10 @@ public class GadgetTests
             Scene.Frames(2);
             Assert.Same(keys[i].idleSprite, sr.sprite);
         }
-        Click(-5, -3); // the mouse on key 0, twice
-        Click(-5, -3);
+        Scene.Click(new Vector3(-5, -3)); // the mouse on key 0, twice
+        Scene.Click(new Vector3(-5, -3));
         Engine.PressKey(KeyCode.Q);
-        Click(-5, -3); // while the letter holds it: no sound
+        Scene.Click(new Vector3(-5, -3)); // while the letter holds it: no sound
         Assert.Equal(4, Playing("W0"));
     }
 
@@ -239,7 +222,7 @@ public class GadgetTests
         UnityEngine.Object.FindFirstObjectByType<MapNode>().TraverseToRoom(); // into room 0, where held pieces go
         Scene.CloseShutter();
         spot.Attach(piece, true);
-        Click(0, 3);
+        Scene.Click(new Vector3(0, 3));
         Scene.Tap(KeyCode.R);
         Assert.Equal(2, Playing("Spot"));
         Scene.MouseAt(new Vector3(0, 2)); // the piece out of its spot, to the left
@@ -249,7 +232,7 @@ public class GadgetTests
         Engine.Run(2f);
         Engine.ReleaseMouse();
         Engine.Run(1f);
-        Click(-3, 3);
+        Scene.Click(new Vector3(-3, 3));
         Scene.Tap(KeyCode.R);
         Assert.Equal(0, Playing("Spot"));
     }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -71,6 +72,15 @@ public sealed class Scene
         var loopGroup = ScriptableObject.CreateInstance<LoopingSoundGroup>();
         loopGroup.sounds = Array.ConvertAll(loops, l => new LoopingSound { name = l.name, clip = Clip(l.name), volume = 1f, category = l.category });
         looping.loopingSoundGroups = new[] { loopGroup };
+    }
+
+    /// <summary>Adds sounds and loops, each with one blank clip, to the scene's audio groups.</summary>
+    public void MoreAudio(string[] sounds, params string[] loops)
+    {
+        var g = root.GetComponentInChildren<AudioManager>(true).soundGroups[0];
+        g.sounds = g.sounds.Concat(sounds.Select(n => new Sound { name = n, clips = new[] { Clip(n) }, volume = 1, pitch = 1 })).ToArray();
+        var l = root.GetComponentInChildren<LoopingAudioManager>(true).loopingSoundGroups[0];
+        l.sounds = l.sounds.Concat(loops.Select(n => new LoopingSound { name = n, clip = Clip(n), volume = 1 })).ToArray();
     }
 
     /// <summary>The main camera, with CameraMovement, at z = -10.</summary>
@@ -241,6 +251,16 @@ public sealed class Scene
 
     /// <summary>Moves the mouse onto a world point as the main camera sees it.</summary>
     public static void MouseAt(Vector3 world) => Engine.MoveMouse(Camera.main.WorldToScreenPoint(world));
+
+    /// <summary>A left click at a world point: pressed in one frame, released in the next.</summary>
+    public static void Click(Vector3 world)
+    {
+        MouseAt(world);
+        Engine.PressMouse();
+        Engine.Frame();
+        Engine.ReleaseMouse();
+        Engine.Frame();
+    }
 
     /// <summary>A room prefab with its RoomConfiguration.</summary>
     public GameObject Room(string name, Color background = default)

@@ -47,16 +47,9 @@ public class SmallBehaviourTests
         Scene.Frames(2);
 
         // A player clicks the plush and the stone.
-        void Click(Component c)
-        {
-            Scene.MouseAt(c.transform.position);
-            Engine.PressMouse();
-            Scene.Frames();
-            Engine.ReleaseMouse();
-        }
-        Click(luke);
+        Scene.Click(luke.transform.position);
         Assert.True(Scene.SoundPlayed("Luke") && Scene.SoundPlayed("Plush"));
-        Click(stone);
+        Scene.Click(stone.transform.position);
         Assert.True(Scene.SoundPlayed("PhoneJiggleStone"));
         Assert.Contains("Press", luke.GetComponent<Animator>().triggers);
         Assert.Contains("Jiggle", stone.GetComponent<Animator>().triggers);

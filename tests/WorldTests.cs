@@ -35,17 +35,6 @@ public class WorldTests
         return (w, calls.Select((c, i) => Button(s.Obj(c.Item2, w.camera.gameObject, new Vector3(2 * i - 8, 4)), c.Item1, c.Item2, c.Item3)).ToArray());
     }
 
-    static void Click(GameObject g) => Click(Camera.main.WorldToScreenPoint(g.transform.position));
-
-    static void Click(Vector3 screen)
-    {
-        Engine.MoveMouse(screen);
-        Engine.PressMouse();
-        Engine.Frame();
-        Engine.ReleaseMouse();
-        Engine.Frame();
-    }
-
     static GameObject Marker(Scene.World w, int x) => w.map.generatedMapNodesParent.GetComponentsInChildren<MapNode>()[x].gameObject;
 
     static int Playing(string clip) => UnityEngine.Object.FindObjectsByType<AudioSource>(FindObjectsSortMode.None).Count(a => a.isPlaying && a.clip?.name == clip);
@@ -102,9 +91,9 @@ public class WorldTests
         s.Play();
         Scene.Frames();
 
-        Click(b[1]);   // the map menu, then a map node
+        Scene.Click(b[1].transform.position);   // the map menu, then a map node
         Engine.Run(1f);
-        Click(Marker(w, 0));
+        Scene.Click(Marker(w, 0).transform.position);
         Assert.Contains("Shutter", w.camera.GetComponent<Animator>().triggers);
         Scene.CloseShutter();
         var first = w.grid.gridDictionary[Vector2Int.zero].loadedObject;
@@ -117,7 +106,7 @@ public class WorldTests
         Scene.Tap(KeyCode.Return);   // debug win: saved, with the next room unlocked
         Assert.True(SavedRoom(s, 0).winsCompleted[0] && !SavedRoom(s, 1).locked && SavedRoom(s, 2).locked);
 
-        Click(w.rightArrow);
+        Scene.Click(w.rightArrow.transform.position);
         Scene.CloseShutter();
         Assert.True(first == null);
         Assert.Equal(Color.red, w.background.color);
@@ -133,7 +122,7 @@ public class WorldTests
         Assert.True(w.stars.onCompleteAnimator.GetBool("CompleteInstant"));
         Assert.Equal("InstantUnlock", w.stars.winStars[0].triggers.Last());
 
-        Click(reset);   // the reset button rebuilds it unsolved
+        Scene.Click(reset.transform.position);   // the reset button rebuilds it unsolved
         Scene.CloseShutter();
         Assert.Null(w.grid.gridDictionary[Vector2Int.zero].loadedObject.GetComponentInChildren<LockSpot>().attachedPickup);
         Assert.False(w.stars.onCompleteAnimator.GetBool("Complete"));
@@ -158,19 +147,19 @@ public class WorldTests
         Assert.Equal(w.utility.roomTypes.types[2].mapCenter, m[1].circleSr.color);
         Assert.Equal(Color.white, m[2].backgroundSr.color);
 
-        Click(b[6]);
+        Scene.Click(b[6].transform.position);
         Assert.True(w.grid.worldGridParent.gameObject.activeSelf && !w.map.enableWhenMapOpen[0].activeSelf);
-        Click(b[6]);
+        Scene.Click(b[6].transform.position);
         Assert.True(!w.grid.worldGridParent.gameObject.activeSelf && w.map.enableWhenMapOpen[0].activeSelf);
 
-        Click(b[1]);   // the map menu: each neighbour pops in with its sound, once
+        Scene.Click(b[1].transform.position);   // the map menu: each neighbour pops in with its sound, once
         Engine.Run(.6f);
         Assert.Equal(5, Playing("UI_Map_Propogate"));
         Engine.Run(1.5f);
         Assert.Equal(0, Playing("UI_Map_Propogate"));
         Assert.Equal(Vector3.one, m[5].transform.localScale);
 
-        Click(new Vector3(960, 850));   // a first click lets the map take the mouse
+        Scene.Click(Camera.main.ScreenToWorldPoint(new Vector3(960, 850)));   // a first click lets the map take the mouse
         Engine.Run(1f);
         Assert.Equal(6.89f, w.camera.transform.position.x, 2);   // content -2..22, half view 8.89
         Engine.PressMouse();
@@ -199,12 +188,12 @@ public class WorldTests
         s.Play();
         Scene.Frames();
 
-        Click(b[1]);
+        Scene.Click(b[1].transform.position);
         Assert.Equal(new Vector2(0, 100), (Vector2)w.camera.transform.position);
         Assert.True(w.menu.onlyEnableOnMap[0].activeSelf && !w.menu.onlyEnableOnSettings[0].activeSelf);
         Engine.Run(1f);
-        Click(Marker(w, 0));
-        Click(b[0]);   // refused during the transition
+        Scene.Click(Marker(w, 0).transform.position);
+        Scene.Click(b[0].transform.position);   // refused during the transition
         Assert.Equal(CurrentMenu.Map, w.menu.GetCurrentMenu());
         Scene.CloseShutter();
 
@@ -231,23 +220,23 @@ public class WorldTests
         Assert.Equal(.2f, w.cursor.transform.localScale.x, 3);
         w.cameraMovement.DisableZoomedMode();
 
-        Click(b[2]);   // settings pop in one after another
+        Scene.Click(b[2].transform.position);   // settings pop in one after another
         Assert.Equal(new Vector2(0, 150), (Vector2)w.camera.transform.position);
         Assert.True(w.settingsElements[0].transform.localScale.y > 0f && w.settingsElements[1].transform.localScale.y == 0f);
         Engine.Run(1f);
         Assert.Equal(1f, w.settingsElements[1].transform.localScale.y, 3);
         w.volumeSlider.value = .25f;
         w.musicSlider.value = .5f;
-        Click(b[3]);
-        Click(b[4]);
+        Scene.Click(b[3].transform.position);
+        Scene.Click(b[4].transform.position);
         Assert.True(w.vSyncOff.activeSelf && QualitySettings.vSyncCount == 0 && w.menu.vSyncJolt.triggers.Contains("Left"));
         Assert.True(w.fullscreenOff.activeSelf && !Screen.fullScreen && w.menu.fullscreenJolt.triggers.Contains("Right"));
         var f = Saved(s);
         Assert.True(f.soundVolume == .25f && f.musicVolume == .5f && !f.vSyncOn && !f.fullscreen);
 
-        Click(b[0]);
+        Scene.Click(b[0].transform.position);
         Assert.True(w.camera.transform.position.y == 50f && !w.menu.onlyEnableOnSettings[0].activeSelf);
-        Click(b[5]);
+        Scene.Click(b[5].transform.position);
         Assert.True(!File.Exists(s.SaveFile) && SaveManager.soundVolume == 1f && SaveManager.vSyncOn && SaveManager.fullscreen);
         Scene.CloseShutter();
         Assert.Equal("IntroScene", Engine.ActiveSceneName);
