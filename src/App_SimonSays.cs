@@ -234,6 +234,7 @@ public class App_SimonSays : MonoBehaviour
 
 			// Saved so that OnEnable goes straight to Complete next time.
 			SaveManager.keyCageBrokenComputer = true;
+			SaveManager.SaveNow();
 		}
 
 		if (state == SimonSaysState.DoComplete)

@@ -74,8 +74,8 @@ public class BreakoutGame : MonoBehaviour
 
     public void IncrementStoneCrack()
     {
-        // The first and second hits swap crack loops, and the third breaks the stone. EndGame
-        // zeroes the count, so all three hits must land within one ball's life.
+        // The first and second hits swap crack loops, and the third breaks the stone. The count
+        // carries over a lost ball, as the stone's cracked sprite does.
         stoneCrackIndex++;
         if(stoneCrackIndex == 1)
         {
@@ -91,6 +91,7 @@ public class BreakoutGame : MonoBehaviour
         {
             AudioManager.Singleton.Play("Breakout_BreakStone");
             SaveManager.computerBreakoutStoneBroken = true;
+            SaveManager.SaveNow();
             EndGame();
         }
     }
@@ -153,8 +154,6 @@ public class BreakoutGame : MonoBehaviour
         DisableMusic();
 
         gameIsPlaying = false;
-
-        stoneCrackIndex = 0;
 
         // Once the stone is broken, the ball is destroyed and the board cleared. Update and
         // FixedUpdate return early on the same flag, so the missing ball is never touched.

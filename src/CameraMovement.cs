@@ -96,17 +96,18 @@ public class CameraMovement : MonoBehaviour
 
     public void DisableZoomedMode()
     {
+        // Outside zoom there is nothing to leave, so the camera stays where it is.
+        if (!inZoomedMode)
+        {
+            return;
+        }
+
         for (int i = 0; i < hideOnZoom.Length; i++)
         {
             hideOnZoom[i].SetActive(true);
         }
 
-        // The click sounds only when actually leaving zoom, though the hidden objects are reshown
-        // and the camera reset on every call.
-        if (inZoomedMode)
-        {
-            AudioManager.Singleton.Play("CameraZoomClick", Vector3.zero, 1f, .8f);
-        }
+        AudioManager.Singleton.Play("CameraZoomClick", Vector3.zero, 1f, .8f);
 
         transform.position = new Vector3(previousPos.x, previousPos.y, transform.position.z);
         GetComponent<Camera>().orthographicSize = originalSize;

@@ -64,6 +64,7 @@ public class CollectKey : MonoBehaviour
                 
                 break;
         }
+        SaveManager.SaveNow();
 
         AudioManager.Singleton.Play("KeyCollect");
 

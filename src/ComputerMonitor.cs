@@ -60,14 +60,17 @@ public class ComputerMonitor : ZoomedInterface
         }
 
         SaveManager.computerLevelIndex = levelIndex;
+        SaveManager.SaveNow();
         LoadLevel();
     }
 
     public void LoadLevel()
     {
-        // Only one level instance exists at a time; the previous one is destroyed before spawning.
+        // Only one level instance exists at a time; the previous one is deactivated, so its
+        // OnDisable runs before the next level's OnEnable, and destroyed before spawning.
         if (currentLevel != null)
         {
+            currentLevel.SetActive(false);
             Destroy(currentLevel);
         }
 

@@ -249,6 +249,7 @@ public class Gameboy : ZoomedInterface
             levelIndex += 1;
 
             SaveManager.gameboyLevelIndex = levelIndex;
+            SaveManager.SaveNow();
 
             SpawnLevel();
         }
@@ -265,6 +266,8 @@ public class Gameboy : ZoomedInterface
         }
 
         levelProgressBar.SetActive(false);
+        DisableMusic();
+        LoopingAudioManager.Singleton.DisableLoop("Wind", 0.1f);
         worldUiButton.SetActive(true);
         gameplayObject.SetActive(false);
         bootUpSequence.gameObject.SetActive(false);

@@ -213,6 +213,7 @@ public class LinePuzzle_Phone : ZoomedInterface
             // Setting the flag makes this branch run once. It also makes later entries show the
             // solved state.
             SaveManager.keyStoneHasOpened = true;
+            SaveManager.SaveNow();
 
             EnableOrDisableKeyMusic();
 

@@ -14,8 +14,7 @@ public class PickupManager : MonoBehaviour
     // A piece could be grabbed at the cursor this frame; read for the cursor state.
     private bool canGrab;
 
-    // Choice left open by the callers: one fixed tilt for a piece that asks to be tilted when
-    // dropped outside a spot.
+    // One fixed tilt for a piece that asks to be tilted when dropped outside a spot.
     private const float incorrectPlacementTilt = 10f;
 
     private void Awake()
@@ -23,9 +22,9 @@ public class PickupManager : MonoBehaviour
         Singleton = this;
     }
 
-    // Choice left open by the callers: the cursor is taken as the mouse's world position
-    // (GetRealCursorPosition), which the software cursor sits on unless overridden; it is current
-    // in Update, where GetCursorPosition still holds last frame's position.
+    // The cursor is the mouse's world position (GetRealCursorPosition), which the software cursor
+    // sits on unless overridden; it is current in Update, where GetCursorPosition still holds last
+    // frame's position.
     private void Update()
     {
         Vector2 cursor = GameMenuManager.Singleton.GetRealCursorPosition();
@@ -65,16 +64,20 @@ public class PickupManager : MonoBehaviour
         }
     }
 
-    // Buttons are handled after their own Update, which clears the hover every frame.
+    // Buttons are handled after their own Update, which clears the hover every frame. With none
+    // at the cursor, a cursor on a screen whose camera captures world button hits looks at the
+    // same place in that camera's view.
     private void LateUpdate()
     {
-        WorldUIButton button = null;
-        foreach (Collider2D col in Physics2D.OverlapPointAll(GameMenuManager.Singleton.GetRealCursorPosition()))
+        Vector2 cursor = GameMenuManager.Singleton.GetRealCursorPosition();
+        WorldUIButton button = FindButton(cursor);
+        ProjectTextureToCamera screen = FindFirstObjectByType<ProjectTextureToCamera>();
+        if (button == null && screen != null && screen.targetCamera.GetComponent<CaptureWorldUIHitsOnTexture>() != null)
         {
-            button = col.GetComponent<WorldUIButton>();
-            if (button != null)
+            Bounds surface = screen.surface.bounds;
+            if (surface.Contains(new Vector3(cursor.x, cursor.y, surface.center.z)))
             {
-                break;
+                button = FindButton(screen.ReprojectPosition(cursor));
             }
         }
 
@@ -100,6 +103,19 @@ public class PickupManager : MonoBehaviour
         {
             GameMenuManager.Singleton.SetCursorState(CursorState.Pointing);
         }
+    }
+
+    private WorldUIButton FindButton(Vector2 point)
+    {
+        foreach (Collider2D col in Physics2D.OverlapPointAll(point))
+        {
+            WorldUIButton button = col.GetComponent<WorldUIButton>();
+            if (button != null)
+            {
+                return button;
+            }
+        }
+        return null;
     }
 
     /// <summary>
@@ -161,8 +177,8 @@ public class PickupManager : MonoBehaviour
                 // A spot carried by the piece itself is skipped.
                 if (spot != null && !spot.transform.IsChildOf(pickup.transform) && spot.Attach(pickup))
                 {
-                    // Choice: a stacking spot has parented the piece to itself already, and rows
-                    // need it as their child, so only single spots reparent it.
+                    // A stacking spot has parented the piece to itself already, and rows need it
+                    // as their child, so only single spots reparent it.
                     if (!spot.acceptsMultiplePickups)
                     {
                         pickup.UpdateMovingSurfaceParenting();

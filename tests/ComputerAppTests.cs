@@ -129,8 +129,10 @@ public class ComputerAppTests
         Assert.True(app.cageAnimator.GetBool("Shaking"));
         Engine.Run(0.6f);
         Assert.True(SaveManager.keyCageBrokenComputer && app.cageAnimator.GetBool("Broken"));
+        Assert.Contains("\"keyCageBrokenComputer\":true", Scene.SavedText);
         Scene.Click(key.transform.position);
         Assert.True(SaveManager.keyComputer);
+        Assert.Contains("\"keyComputer\":true", Scene.SavedText);
         Assert.False(key.gameObject.activeSelf);
     }
 
@@ -189,6 +191,9 @@ public class ComputerAppTests
         Engine.Frame();
         Assert.Null(bricks.GetTile(cell));
         Assert.True(Scene.LoopPlaying("Breakout_Layer1"));
+        stone = g.GetComponentInChildren<StoneBlocker>();
+        var hit = new Collision2D { collider = stone.GetComponent<Collider2D>() };
+        Hit(hit);   // counts toward the break after the ball is lost
 
         rb.linearVelocity = Vector2.down;
         Engine.Run(1f);
@@ -200,15 +205,13 @@ public class ComputerAppTests
         Assert.False(Scene.LoopPlaying("Breakout_Layer1"));
 
         Scene.Click(launch.transform.position);
-        stone = g.GetComponentInChildren<StoneBlocker>();
-        var hit = new Collision2D { collider = stone.GetComponent<Collider2D>() };
-        Hit(hit);
         Hit(hit);
         Assert.Same(stone.crackedSprites[2], stone.spriteRenderer.sprite);
         Assert.False(SaveManager.computerBreakoutStoneBroken);
         Hit(hit);
         Engine.Frame();
         Assert.True(SaveManager.computerBreakoutStoneBroken && Scene.SoundPlayed("Breakout_BreakStone"));
+        Assert.Contains("\"computerBreakoutStoneBroken\":true", Scene.SavedText);
         Assert.True(g.ball == null && stone.objectUnderneath.activeSelf);
 
         app.gameObject.SetActive(false);

@@ -8,6 +8,7 @@ public class ComputerLockTests
     {
         var s = new Scene();
         s.GameScene(s.Room("Room0"));
+        s.MoreAudio(new string[0], "Computer_Locked");
         var m = s.Add<ComputerMonitor>("Computer");
         m.gameplayObject = s.Obj("Gameplay", m.gameObject);
         m.worldUiButton = s.Obj("Button", m.gameObject);
@@ -61,6 +62,9 @@ public class ComputerLockTests
 
         Engine.Run(3f);
         Assert.Equal(0, SaveManager.computerLevelIndex);
+        Assert.Contains("\"computerLevelIndex\":0", Scene.SavedText);
+        Engine.Run(0.2f);
+        Assert.True(Scene.LoopPlaying("Computer_Locked"));   // the next lock hums
         Assert.True(last == null);
         Assert.Equal("Level0(Clone)", m.levelSpawnPoint.GetComponentInChildren<ComputerLockNavigation>().name);
     }

@@ -77,11 +77,13 @@ public class GadgetTests
         Assert.Equal(Color.green, Shown(right));
         Assert.Contains("Open", phone.stoneAnimator.triggers);
         Assert.True(SaveManager.keyStoneHasOpened);
+        Assert.Contains("\"keyStoneHasOpened\":true", Scene.SavedText);
         Engine.Run(0.5f);
         Assert.True(Scene.LoopPlaying("Phone_LoopMagic"));
 
         Scene.Click(new Vector3(0, -1.6f)); // the key
         Assert.True(SaveManager.keyPhone && !phone.gameplayObject.transform.Find("Key").gameObject.activeSelf);
+        Assert.Contains("\"keyPhone\":true", Scene.SavedText);
         Engine.Run(0.5f);
         Assert.True(Scene.LoopPlaying("Wind") && !Scene.LoopPlaying("Phone_LoopMagic"));
     }
@@ -126,7 +128,9 @@ public class GadgetTests
         screen.surface = screen.GetComponent<SpriteRenderer>();
         var cam = screen.targetCamera = s.Add<Camera>("SymbolCamera", null, new Vector3(100, 0, -10));
         (cam.orthographicSize, cam.targetTexture) = (1, new RenderTexture(100, 100, 0));
+        cam.gameObject.AddComponent<CaptureWorldUIHitsOnTexture>();
         var chip = s.Prefab("Chip").AddComponent<WitnessStartChip>();
+        Button(chip.gameObject, chip, "StartMoving");
         chip.activeLineRenderer = s.Add<LineRenderer>(null, chip.gameObject);
         chip.activeLineRendererEndPiece = s.Add<LineRenderer>(null, chip.gameObject);
         var a = s.Add<WitnessAnchorChip>("A", chip.gameObject, new Vector3(-0.5f, -0.5f));
@@ -141,8 +145,11 @@ public class GadgetTests
         Engine.Frame();
         var copy = flash.spawnPoint.GetComponentInChildren<WitnessStartChip>();
         Assert.Equal(2, copy.GetComponentsInChildren<LineRenderer>().Count(l => l.name.StartsWith("Line_")));
-        copy.StartMoving();
         void CursorAt(float x, float y) { Scene.MouseAt(new Vector3(x, y)); Scene.Frames(3); }
+        Scene.Click(new Vector3(0.7f, 0.7f)); // on the screen, away from the chip
+        CursorAt(0, 0.3f);
+        Assert.Equal(0, copy.activeLineRenderer.positionCount);
+        Scene.Click(new Vector3(0, 0)); // where the screen shows the chip
         CursorAt(0, 0.3f); // along A's only link, right
         Near(new Vector3(100, -0.5f), copy.activeLineRendererEndPiece.GetPosition(1));
         CursorAt(0.6f, 0.3f); // reaches B, then up B's link
@@ -242,8 +249,8 @@ public class GadgetTests
     {
         var s = new Scene();
         s.GameScene(s.Room("Room0"));
-        var laser = s.Add<LaserCanon>("Laser", null, new Vector3(-6, -4));
-        (laser.rayOrigin, laser.initialRayDirection, laser.mirrorLayer) = (laser.transform, Vector2.one, 1 << 8);
+        var laser = s.Add<LaserCanon>("Laser", null, new Vector3(-6, 0));
+        (laser.rayOrigin, laser.initialRayDirection, laser.mirrorLayer) = (laser.transform, Vector2.right, 1 << 8);
         GameObject Mirror(float x, float y, float w, float h)
         {
             var m = s.Obj("Mirror", null, new Vector3(x, y));
@@ -252,10 +259,10 @@ public class GadgetTests
             m.SetActive(false);
             return m;
         }
-        var top = Mirror(0, 2.5f, 4, 1); // faces y = 2
-        var side = Mirror(4.5f, -2, 1, 4); // faces x = 4
+        var upright = Mirror(0.5f, 0, 1, 4); // faces x = 0
+        var floor = Mirror(-1, -4.5f, 6, 1); // faces y = -4
         var control = s.Add<MirrorControl>("Control", null, new Vector3(-6, 3));
-        (control.mirror, control.rotateSpeed, control.onSprite, control.offSprite) = (top.transform, 90, Scene.Sprite(), Scene.Sprite());
+        (control.mirror, control.rotateSpeed, control.onSprite, control.offSprite) = (upright.transform, 2700, Scene.Sprite(), Scene.Sprite());
         var g = control.gameObject;
         var sr = g.AddComponent<SpriteRenderer>();
         g.AddComponent<BoxCollider2D>();
@@ -269,20 +276,23 @@ public class GadgetTests
             Assert.Equal(p.Length, line.positionCount);
             for (int i = 0; i < p.Length; i++) Near(p[i], line.GetPosition(i));
         }
-        Vector3 o = laser.transform.position, d = new Vector3(1, 1).normalized * 100, x = new Vector3(0, 2), y = new Vector3(4, -2);
+        Vector3 o = laser.transform.position, d = new Vector3(100, 0);
         Beam(o, o + d);
-        top.SetActive(true);
-        Beam(o, x, new Vector3(d.x, 2 - d.y));
-        side.SetActive(true);
-        Beam(o, x, y, y - d);
+        upright.SetActive(true);
+        floor.SetActive(true);
+        Beam(o, Vector3.zero, -d);
 
+        // Held for one turn of 45 degrees: the beam leaves at a right angle, down to the floor, and
+        // comes back up off the same face to leave the way it came.
         Scene.MouseAt(control.transform.position);
         Engine.PressMouse();
-        Engine.Run(1f);
-        Assert.InRange(top.transform.eulerAngles.z, 85f, 90f);
+        for (int i = 0; i < 5 && upright.transform.eulerAngles.z < 1f; i++) Engine.Frame();
+        Assert.Equal(45f, upright.transform.eulerAngles.z, 2);
         Assert.Same(control.onSprite, sr.sprite);
         Engine.ReleaseMouse();
-        Scene.Frames(3);
+        Vector3 h = new Vector3(0.5f - Mathf.Sqrt(0.5f), 0), f = new Vector3(h.x, -4);
+        Beam(o, h, f, h, h - d);
+        Scene.Frames(2);
         Assert.Same(control.offSprite, sr.sprite);
     }
 }

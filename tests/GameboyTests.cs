@@ -127,6 +127,7 @@ public class GameboyTests
         Engine.Run(0.2f);
         Assert.True(Scene.SoundPlayed("Gameboy_Star"));
         Assert.Equal(2, SaveManager.gameboyLevelIndex);
+        Assert.Contains("\"gameboyLevelIndex\":2", Scene.SavedText);
         Assert.Equal("Level2(Clone)", FindFirstObjectByType<JumpingJimLevel>().name);
         Assert.True(Scene.LoopPlaying("Blips") && !Scene.LoopPlaying("Magic"));
 
@@ -134,6 +135,8 @@ public class GameboyTests
         Assert.Equal(0, g.gameboyGridLevelSpawn.childCount);
         Assert.True(g.worldUiButton.activeSelf && !g.gameplayObject.activeSelf);
         Assert.Equal(5f, Camera.main.orthographicSize);
+        Engine.Run(0.5f);
+        Assert.False(new[] { "Bass", "Pad", "Magic", "Blips", "JumpingJim_MildBlips" }.Any(Scene.LoopPlaying));
     }
 
     [Fact]
@@ -219,12 +222,15 @@ public class GameboyTests
         Engine.Run(0.5f);
         Steamworks.SteamUserStats.GetAchievement("Jumping_Jim", out bool achieved);
         Assert.True(SaveManager.keyGameboy && achieved);
+        Assert.Contains("\"keyGameboy\":true", Scene.SavedText);
         Assert.True(Scene.SoundPlayed("KeyCollect") && Scene.LoopPlaying("Wind"));
         Assert.False(Scene.SoundPlayed("Gameboy_Star"));
         Assert.True(FindObjectsByType<AudioSource>(FindObjectsSortMode.None).First(a => a.loop && a.clip.name == "Blips").volume < 0.01f);
         Assert.False(GameObject.Find("Star"));
 
         Scene.Tap(KeyCode.Escape);
+        Engine.Run(0.5f);
+        Assert.False(Scene.LoopPlaying("Wind"));
         Boot(g);
         Assert.Null(GameObject.Find("Star"));   // a collected key no longer shows
     }

@@ -29,6 +29,9 @@ public sealed class Scene
 
     public string SaveFile => Path.Combine(Application.persistentDataPath, SavePath);
 
+    /// <summary>The save file's text as it is on disk now.</summary>
+    public static string SavedText => File.ReadAllText(Path.Combine(Application.persistentDataPath, SavePath));
+
     /// <summary>A new object under the parent (the scene root when none is given).</summary>
     public GameObject Obj(string name, GameObject parent = null, Vector3 position = default)
     {

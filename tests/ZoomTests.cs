@@ -45,5 +45,8 @@ public class ZoomTests
         flash.worldUiButton.SetActive(false);
         cancel.DisableZoomedMode();
         Assert.False(flash.worldUiButton.activeSelf);
+        w.menu.Button_MenuTitle();   // Escape outside zoom leaves the camera on the menu
+        Scene.Tap(KeyCode.Escape);
+        Assert.Equal(new Vector3(0, 50, -100), w.camera.transform.position);
     }
 }

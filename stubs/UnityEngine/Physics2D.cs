@@ -1,6 +1,7 @@
 // Stand-in for the game engine's 2D physics, plain: bodies hold their values and a fixed step moves them by
-// their velocity (no gravity, no collision response); colliders are boxes or circles with world bounds; the
-// queries run over the enabled colliders of active objects. Collision callbacks are the host's to send.
+// their velocity (no gravity, no collision response); colliders are boxes, tested in their own turned and
+// scaled frame, with world bounds around them; the queries run over the enabled colliders of active objects.
+// Collision callbacks are the host's to send.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -31,18 +32,31 @@ namespace UnityEngine
     {
         public Vector2 offset;
         internal abstract Vector2 LocalSize { get; }
-        public Bounds bounds
+        /// <summary>Half the box's size in world units, along its own turned axes.</summary>
+        internal Vector2 HalfSize
         {
             get
             {
                 Vector3 s = transform.lossyScale;
-                return new Bounds(transform.TransformPoint(offset), new Vector3(Mathf.Abs(LocalSize.x * s.x), Mathf.Abs(LocalSize.y * s.y), 0f));
+                return new Vector2(Mathf.Abs(LocalSize.x * s.x), Mathf.Abs(LocalSize.y * s.y)) / 2f;
+            }
+        }
+        /// <summary>A world point in the box's turned frame, centred on it; ToWorld takes it back.</summary>
+        internal Vector2 ToLocal(Vector2 point) => Quaternion.Inverse(transform.rotation) * (Vector3)(point - ToWorld(Vector2.zero));
+        internal Vector2 ToWorld(Vector2 local) => transform.TransformPoint(offset) + transform.rotation * local;
+        public Bounds bounds
+        {
+            get
+            {
+                Bounds b = new Bounds(ToWorld(Vector2.zero), Vector3.zero);
+                for (int i = 0; i < 4; i++) b.Encapsulate(ToWorld(new Vector2(i % 2 == 0 ? -HalfSize.x : HalfSize.x, i < 2 ? -HalfSize.y : HalfSize.y)));
+                return b;
             }
         }
         public bool OverlapPoint(Vector2 point)
         {
-            Bounds b = bounds;
-            return point.x >= b.min.x && point.x <= b.max.x && point.y >= b.min.y && point.y <= b.max.y;
+            Vector2 p = ToLocal(point);
+            return Mathf.Abs(p.x) <= HalfSize.x && Mathf.Abs(p.y) <= HalfSize.y;
         }
     }
 
@@ -90,12 +104,13 @@ namespace UnityEngine
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = -1) =>
             Colliders(layerMask).Where(c =>
             {
-                Bounds b = c.bounds;
-                Vector2 nearest = new Vector2(Mathf.Clamp(point.x, b.min.x, b.max.x), Mathf.Clamp(point.y, b.min.y, b.max.y));
+                Vector2 p = c.ToLocal(point), h = c.HalfSize;
+                Vector2 nearest = c.ToWorld(new Vector2(Mathf.Clamp(p.x, -h.x, h.x), Mathf.Clamp(p.y, -h.y, h.y)));
                 return Vector2.Distance(nearest, point) <= radius;
             }).ToArray();
 
-        /// <summary>The nearest box a ray meets (slab test over world bounds), with its point and face normal.</summary>
+        /// <summary>The nearest box a ray meets (slab test in the box's turned frame), with its point and face
+        /// normal turned back into the world.</summary>
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = -1)
         {
             RaycastHit2D best = default;
@@ -103,14 +118,14 @@ namespace UnityEngine
             Vector2 d = direction.normalized;
             foreach (var c in Colliders(layerMask))
             {
-                Bounds b = c.bounds;
+                Vector2 h = c.HalfSize, o2 = c.ToLocal(origin), d2 = c.ToLocal(origin + d) - o2;
                 float tMin = 0f, tMax = distance;
                 Vector2 n = Vector2.zero;
                 bool miss = false;
                 for (int axis = 0; axis < 2 && !miss; axis++)
                 {
-                    float o = axis == 0 ? origin.x : origin.y, dir = axis == 0 ? d.x : d.y;
-                    float lo = axis == 0 ? b.min.x : b.min.y, hi = axis == 0 ? b.max.x : b.max.y;
+                    float o = axis == 0 ? o2.x : o2.y, dir = axis == 0 ? d2.x : d2.y;
+                    float lo = axis == 0 ? -h.x : -h.y, hi = axis == 0 ? h.x : h.y;
                     if (Mathf.Abs(dir) < 1e-8f) { miss = o < lo || o > hi; continue; }
                     float t1 = (lo - o) / dir, t2 = (hi - o) / dir;
                     float sign = -1f;
@@ -120,7 +135,7 @@ namespace UnityEngine
                     miss = tMin > tMax;
                 }
                 if (miss || tMin >= best.distance) continue;
-                best = new RaycastHit2D { collider = c, point = origin + d * tMin, normal = n, distance = tMin };
+                best = new RaycastHit2D { collider = c, point = origin + d * tMin, normal = c.transform.rotation * n, distance = tMin };
             }
             return best;
         }
