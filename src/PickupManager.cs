@@ -71,8 +71,8 @@ public class PickupManager : MonoBehaviour
     {
         Vector2 cursor = GameMenuManager.Singleton.GetRealCursorPosition();
         WorldUIButton button = FindButton(cursor);
-        ProjectTextureToCamera screen = FindFirstObjectByType<ProjectTextureToCamera>();
-        if (button == null && screen != null && screen.targetCamera.GetComponent<CaptureWorldUIHitsOnTexture>() != null)
+        ProjectTextureToCamera screen = button == null ? FindFirstObjectByType<ProjectTextureToCamera>() : null;
+        if (screen != null && screen.targetCamera.GetComponent<CaptureWorldUIHitsOnTexture>() != null)
         {
             Bounds surface = screen.surface.bounds;
             if (surface.Contains(new Vector3(cursor.x, cursor.y, surface.center.z)))

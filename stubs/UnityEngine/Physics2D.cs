@@ -48,8 +48,9 @@ namespace UnityEngine
         {
             get
             {
+                Vector2 h = HalfSize;
                 Bounds b = new Bounds(ToWorld(Vector2.zero), Vector3.zero);
-                for (int i = 0; i < 4; i++) b.Encapsulate(ToWorld(new Vector2(i % 2 == 0 ? -HalfSize.x : HalfSize.x, i < 2 ? -HalfSize.y : HalfSize.y)));
+                for (int i = 0; i < 4; i++) b.Encapsulate(ToWorld(new Vector2(i % 2 == 0 ? -h.x : h.x, i < 2 ? -h.y : h.y)));
                 return b;
             }
         }
