@@ -79,6 +79,7 @@ public class ComputerAppManager : MonoBehaviour
         LoopingAudioManager.Singleton.DisableLoop(musicLayerPad, .1f);
         LoopingAudioManager.Singleton.DisableLoop(musicLayerBass, .1f);
         LoopingAudioManager.Singleton.DisableLoop(musicLayerDrone, .4f);
+        LoopingAudioManager.Singleton.DisableLoop(musicLayerCave, .1f);
     }
 
     /// <summary>

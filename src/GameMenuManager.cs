@@ -159,8 +159,8 @@ public class GameMenuManager : MonoBehaviour
         for (int i = 0; i < settingMenuElements.Count; i++)
         {
             // Each element starts further below zero, so they pop in one after another at
-            // popInDelay steps; GeneratedMap.Singleton must exist.
-            settingMenuElements[i].popInTracked = -GeneratedMap.Singleton.popInDelay * i;
+            // popInDelay steps; with no generated map they show at once.
+            settingMenuElements[i].popInTracked = GeneratedMap.Singleton != null ? -GeneratedMap.Singleton.popInDelay * i : 1f;
             settingMenuElements[i].playSound = true;
 
             // Elements start at zero scale and grow in UpdateSettingsAnimatedCells.
@@ -336,7 +336,7 @@ public class GameMenuManager : MonoBehaviour
             if (item != null && item.go != null)
             {
                 // ---- Pop-In Logic ----
-                if (subtract)
+                if (subtract && GeneratedMap.Singleton != null)
                 {
                     item.popInTracked += GeneratedMap.Singleton.popInSpeed * Time.deltaTime; // adjust speed if needed
                 }

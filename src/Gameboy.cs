@@ -94,11 +94,11 @@ public class Gameboy : ZoomedInterface
             Destroy(playerRef);
         }
 
-        // The old player is destroyed first so only one GameboyPlayer exists for the find call
-        // below.
+        // The old player is only destroyed at the end of the frame, so the new one is reached
+        // through its own reference.
         playerRef = Instantiate(playerPrefab, gameboyGridLevelSpawn);
 
-        FindFirstObjectByType<GameboyPlayer>().Respawn();
+        playerRef.GetComponent<GameboyPlayer>().Respawn();
     }
 
     private void Update()

@@ -135,13 +135,12 @@ public class PianoKeyParent : MonoBehaviour
     /// </summary>
     private void UpdateBlackKeys()
     {
-        // A press and a release of the same key in one frame only runs the press, because the
-        // release sits behind else.
+        // A press and a release of the same key in one frame run both, the press first.
         if (Input.GetKeyDown(KeyCode.Alpha2))
         {
             PressBlackKey(0);
         }
-        else if (Input.GetKeyUp(KeyCode.Alpha2))
+        if (Input.GetKeyUp(KeyCode.Alpha2))
         {
             ReleaseBlackKey(0);
         }
@@ -150,7 +149,7 @@ public class PianoKeyParent : MonoBehaviour
         {
             PressBlackKey(1);
         }
-        else if (Input.GetKeyUp(KeyCode.Alpha3))
+        if (Input.GetKeyUp(KeyCode.Alpha3))
         {
             ReleaseBlackKey(1);
         }
@@ -159,7 +158,7 @@ public class PianoKeyParent : MonoBehaviour
         {
             PressBlackKey(2);
         }
-        else if (Input.GetKeyUp(KeyCode.Alpha5))
+        if (Input.GetKeyUp(KeyCode.Alpha5))
         {
             ReleaseBlackKey(2);
         }
@@ -168,7 +167,7 @@ public class PianoKeyParent : MonoBehaviour
         {
             PressBlackKey(3);
         }
-        else if (Input.GetKeyUp(KeyCode.Alpha6))
+        if (Input.GetKeyUp(KeyCode.Alpha6))
         {
             ReleaseBlackKey(3);
         }
@@ -177,7 +176,7 @@ public class PianoKeyParent : MonoBehaviour
         {
             PressBlackKey(4);
         }
-        else if (Input.GetKeyUp(KeyCode.Alpha7))
+        if (Input.GetKeyUp(KeyCode.Alpha7))
         {
             ReleaseBlackKey(4);
         }
@@ -188,7 +187,7 @@ public class PianoKeyParent : MonoBehaviour
         {
             PressBlackKey(5);
         }
-        else if (Input.GetKeyUp(KeyCode.Alpha9))
+        if (Input.GetKeyUp(KeyCode.Alpha9))
         {
             ReleaseBlackKey(5);
         }
@@ -197,7 +196,7 @@ public class PianoKeyParent : MonoBehaviour
         {
             PressBlackKey(6);
         }
-        else if (Input.GetKeyUp(KeyCode.Alpha0))
+        if (Input.GetKeyUp(KeyCode.Alpha0))
         {
             ReleaseBlackKey(6);
         }
@@ -206,7 +205,7 @@ public class PianoKeyParent : MonoBehaviour
         {
             PressBlackKey(7);
         }
-        else if (Input.GetKeyUp(KeyCode.Equals))
+        if (Input.GetKeyUp(KeyCode.Equals))
         {
             ReleaseBlackKey(7);
         }
@@ -222,7 +221,7 @@ public class PianoKeyParent : MonoBehaviour
         {
             PressWhiteKey(0);
         }
-        else if (keyboard.qKey.wasReleasedThisFrame)
+        if (keyboard.qKey.wasReleasedThisFrame)
         {
             ReleaseWhiteKey(0);
         }
@@ -231,7 +230,7 @@ public class PianoKeyParent : MonoBehaviour
         {
             PressWhiteKey(1);
         }
-        else if (keyboard.wKey.wasReleasedThisFrame)
+        if (keyboard.wKey.wasReleasedThisFrame)
         {
             ReleaseWhiteKey(1);
         }
@@ -240,7 +239,7 @@ public class PianoKeyParent : MonoBehaviour
         {
             PressWhiteKey(2);
         }
-        else if (keyboard.eKey.wasReleasedThisFrame)
+        if (keyboard.eKey.wasReleasedThisFrame)
         {
             ReleaseWhiteKey(2);
         }
@@ -249,7 +248,7 @@ public class PianoKeyParent : MonoBehaviour
         {
             PressWhiteKey(3);
         }
-        else if (keyboard.rKey.wasReleasedThisFrame)
+        if (keyboard.rKey.wasReleasedThisFrame)
         {
             ReleaseWhiteKey(3);
         }
@@ -258,7 +257,7 @@ public class PianoKeyParent : MonoBehaviour
         {
             PressWhiteKey(4);
         }
-        else if (keyboard.tKey.wasReleasedThisFrame)
+        if (keyboard.tKey.wasReleasedThisFrame)
         {
             ReleaseWhiteKey(4);
         }
@@ -267,7 +266,7 @@ public class PianoKeyParent : MonoBehaviour
         {
             PressWhiteKey(5);
         }
-        else if (keyboard.yKey.wasReleasedThisFrame)
+        if (keyboard.yKey.wasReleasedThisFrame)
         {
             ReleaseWhiteKey(5);
         }
@@ -276,7 +275,7 @@ public class PianoKeyParent : MonoBehaviour
         {
             PressWhiteKey(6);
         }
-        else if (keyboard.uKey.wasReleasedThisFrame)
+        if (keyboard.uKey.wasReleasedThisFrame)
         {
             ReleaseWhiteKey(6);
         }
@@ -285,7 +284,7 @@ public class PianoKeyParent : MonoBehaviour
         {
             PressWhiteKey(7);
         }
-        else if (keyboard.iKey.wasReleasedThisFrame)
+        if (keyboard.iKey.wasReleasedThisFrame)
         {
             ReleaseWhiteKey(7);
         }
@@ -294,7 +293,7 @@ public class PianoKeyParent : MonoBehaviour
         {
             PressWhiteKey(8);
         }
-        else if (keyboard.oKey.wasReleasedThisFrame)
+        if (keyboard.oKey.wasReleasedThisFrame)
         {
             ReleaseWhiteKey(8);
         }
@@ -303,7 +302,7 @@ public class PianoKeyParent : MonoBehaviour
         {
             PressWhiteKey(9);
         }
-        else if (keyboard.pKey.wasReleasedThisFrame)
+        if (keyboard.pKey.wasReleasedThisFrame)
         {
             ReleaseWhiteKey(9);
         }
@@ -313,7 +312,7 @@ public class PianoKeyParent : MonoBehaviour
         {
             PressWhiteKey(10);
         }
-        else if (keyboard.leftBracketKey.wasReleasedThisFrame)
+        if (keyboard.leftBracketKey.wasReleasedThisFrame)
         {
             ReleaseWhiteKey(10);
         }
@@ -322,7 +321,7 @@ public class PianoKeyParent : MonoBehaviour
         {
             PressWhiteKey(11);
         }
-        else if (keyboard.rightBracketKey.wasReleasedThisFrame)
+        if (keyboard.rightBracketKey.wasReleasedThisFrame)
         {
             ReleaseWhiteKey(11);
         }

@@ -112,6 +112,8 @@ public class WinConfigurations : MonoBehaviour
                                 break;
                             }
                         }
+                        if (hasAttachedToLockspot)
+                            break;
 
 
                     }

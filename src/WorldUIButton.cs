@@ -27,14 +27,16 @@ public class WorldUIButton : MonoBehaviour
     public WorldUIButtonTarget[] targets;
 
     bool hovering;
+    bool originalColSaved;
     private void OnEnable()
     {
         for(int i = 0; i < targets.Length; i++)
         {
-            // The sprite's colour on enable is saved as the base for tint-only targets.
-            targets[i].originalCol = targets[i].sr.color;
+            // The sprite's colour at the first enable is saved as the base for tint-only targets.
+            if (!originalColSaved) targets[i].originalCol = targets[i].sr.color;
             targets[i].sr.color = targets[i].restColour;
         }
+        originalColSaved = true;
     }
     public void Press()
     {

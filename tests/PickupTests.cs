@@ -239,7 +239,9 @@ public class PickupTests
         var button = s.Add<WorldUIButton>("Button", null, new Vector3(3, 3));
         button.gameObject.AddComponent<BoxCollider2D>();
         var sr = button.gameObject.AddComponent<SpriteRenderer>();
-        button.targets = new[] { new WorldUIButtonTarget { sr = sr, restColour = Color.black, hoverColour = Color.white, disabledColour = Color.red } };
+        var tint = s.Add<SpriteRenderer>("Tint", button.gameObject);
+        button.targets = new[] { new WorldUIButtonTarget { sr = sr, restColour = Color.black, hoverColour = Color.white, disabledColour = Color.red },
+            new WorldUIButtonTarget { sr = tint, onlyTint = true, restColour = Color.white * .5f, hoverColour = Color.white, disabledColour = Color.red } };
         button.onPress.AddPersistentListener(w.map, nameof(GeneratedMap.ToggleMap));
         Enter(s, w);
         Assert.Equal(Color.black, sr.color);
@@ -267,5 +269,12 @@ public class PickupTests
         Scene.MouseAt(Vector3.zero);
         Engine.Frame();
         Assert.True(w.cursorChildren[0].activeSelf);
+
+        // Shown again, a tint-only sprite still tints its own colour, not the disabled tint.
+        button.gameObject.SetActive(false);
+        button.gameObject.SetActive(true);
+        button.disabled = false;
+        Engine.Frame();
+        Assert.True(tint.color == Color.white * .5f);
     }
 }

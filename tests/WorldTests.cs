@@ -233,6 +233,10 @@ public class WorldTests
         Assert.True(w.fullscreenOff.activeSelf && !Screen.fullScreen && w.menu.fullscreenJolt.triggers.Contains("Right"));
         var f = Saved(s);
         Assert.True(f.soundVolume == .25f && f.musicVolume == .5f && !f.vSyncOn && !f.fullscreen);
+        UnityEngine.Object.Destroy(w.map.gameObject);   // with no generated map the settings show at once
+        Scene.Click(b[0].transform.position);
+        Scene.Click(b[2].transform.position);
+        Assert.Equal(1f, w.settingsElements[1].transform.localScale.y, 3);
 
         Scene.Click(b[0].transform.position);
         Assert.True(w.camera.transform.position.y == 50f && !w.menu.onlyEnableOnSettings[0].activeSelf);
