@@ -56,8 +56,8 @@ namespace UnityEngine
         }
         public bool OverlapPoint(Vector2 point)
         {
-            Vector2 p = ToLocal(point);
-            return Mathf.Abs(p.x) <= HalfSize.x && Mathf.Abs(p.y) <= HalfSize.y;
+            Vector2 p = ToLocal(point), h = HalfSize;
+            return Mathf.Abs(p.x) <= h.x && Mathf.Abs(p.y) <= h.y;
         }
     }
 
