@@ -106,19 +106,19 @@ public class GeneratedMap : MonoBehaviour
 			mapSlider.wholeNumbers = false;
 			mapSlider.onValueChanged.AddListener(OnMapSliderChanged);
 		}
-		foreach (KeyValuePair<Vector2Int, GridCell> item in GridManager.Singleton.gridDictionary)
+		foreach (KeyValuePair<Vector2Int, GridCell> cell in GridManager.Singleton.gridDictionary)
 		{
-			GameObject gameObject = Object.Instantiate(mapMarkerPrefab, generatedMapNodesParent);
-			gameObject.transform.localPosition = new Vector3((float)item.Key.x * cellSpacing, (float)item.Key.y * cellSpacing);
+			GameObject marker = Object.Instantiate(mapMarkerPrefab, generatedMapNodesParent);
+			marker.transform.localPosition = new Vector3(cell.Key.x * cellSpacing, cell.Key.y * cellSpacing);
 			MapCell mapCell = new MapCell
 			{
-				go = gameObject,
-				mapNode = gameObject.GetComponent<MapNode>(),
-				button = gameObject.GetComponent<WorldUIButton>(),
+				go = marker,
+				mapNode = marker.GetComponent<MapNode>(),
+				button = marker.GetComponent<WorldUIButton>(),
 				popInTracked = 0f
 			};
-			mapCells[item.Key] = mapCell;
-			UpdateMapMarkerVisual(item.Key, item.Value);
+			mapCells[cell.Key] = mapCell;
+			UpdateMapMarkerVisual(cell.Key, cell.Value);
 		}
 		RecalculatePanBounds();
 		// Toggles mapOpen from its starting value and runs the pop-in and pan setup; bounds must
@@ -132,13 +132,13 @@ public class GeneratedMap : MonoBehaviour
 		if (!_suppressSliderCallback)
 		{
 			Camera main = Camera.main;
-			if (!(main == null))
+			if (main != null)
 			{
 				// The inset is capped below 0.5 so that the two lerp ends never cross. With inset
 				// 0.02, slider 0 maps to 2% and slider 1 to 98% of the pan range.
-				float num = Mathf.Clamp(sliderEdgeInset, 0f, 0.49f);
-				float t2 = Mathf.Lerp(num, 1f - num, Mathf.Clamp01(t));
-				float x = Mathf.Lerp(minPanX, maxPanX, t2);
+				float inset = Mathf.Clamp(sliderEdgeInset, 0f, 0.49f);
+				float panT = Mathf.Lerp(inset, 1f - inset, Mathf.Clamp01(t));
+				float x = Mathf.Lerp(minPanX, maxPanX, panT);
 				main.transform.position = new Vector3(x, main.transform.position.y, main.transform.position.z);
 			}
 		}
@@ -146,22 +146,22 @@ public class GeneratedMap : MonoBehaviour
 
 	public void UpdateMapMarkerVisual(Vector2Int coordinate, GridCell cellData)
 	{
-		if (!mapCells.TryGetValue(coordinate, out var value) || value == null || value.go == null)
+		if (!mapCells.TryGetValue(coordinate, out var marker) || marker == null || marker.go == null)
 		{
 			return;
 		}
-		value.go.transform.localPosition = new Vector3((float)coordinate.x * cellSpacing, (float)coordinate.y * cellSpacing);
-		if (value.mapNode != null)
+		marker.go.transform.localPosition = new Vector3(coordinate.x * cellSpacing, coordinate.y * cellSpacing);
+		if (marker.mapNode != null)
 		{
-			value.mapNode.SetOriginalPosition(value.go.transform.localPosition, new Vector2Int(coordinate.x, coordinate.y));
+			marker.mapNode.SetOriginalPosition(marker.go.transform.localPosition, coordinate);
 		}
-		if (value.button != null)
+		if (marker.button != null)
 		{
-			value.button.disabled = cellData.saveData.locked;
-			value.button.targets[0].restColour = Utility.instance.roomTypes.types[(int)cellData.roomType].mapCenter;
-			value.button.targets[0].hoverColour = Utility.instance.roomTypes.types[(int)cellData.roomType].mapCenter_hovered;
-			value.button.targets[1].restColour = Utility.instance.roomTypes.types[(int)cellData.roomType].mapBackground;
-			value.button.targets[1].hoverColour = Utility.instance.roomTypes.types[(int)cellData.roomType].mapBackground_hovered;
+			marker.button.disabled = cellData.saveData.locked;
+			marker.button.targets[0].restColour = Utility.instance.roomTypes.types[(int)cellData.roomType].mapCenter;
+			marker.button.targets[0].hoverColour = Utility.instance.roomTypes.types[(int)cellData.roomType].mapCenter_hovered;
+			marker.button.targets[1].restColour = Utility.instance.roomTypes.types[(int)cellData.roomType].mapBackground;
+			marker.button.targets[1].hoverColour = Utility.instance.roomTypes.types[(int)cellData.roomType].mapBackground_hovered;
 			// Any single completed win switches the marker from room-type colours to pool colours.
 			for (int i = 0; i < cellData.saveData.winsCompleted.Length; i++)
 			{
@@ -170,11 +170,11 @@ public class GeneratedMap : MonoBehaviour
 					// Completed rooms take colours from a pool chosen by column, so neighbouring
 					// columns cycle through the pool; x must be non-negative or the modulo gives a
 					// negative index.
-					int num = coordinate.x % Utility.instance.mapMarkerColourPool.Length;
-					value.button.targets[0].restColour = Utility.instance.mapMarkerColourPool[num].center_mainCol;
-					value.button.targets[0].hoverColour = Utility.instance.mapMarkerColourPool[num].center_highlightCol;
-					value.button.targets[1].restColour = Utility.instance.mapMarkerColourPool[num].mainCol;
-					value.button.targets[1].hoverColour = Utility.instance.mapMarkerColourPool[num].highlightCol;
+					int poolIndex = coordinate.x % Utility.instance.mapMarkerColourPool.Length;
+					marker.button.targets[0].restColour = Utility.instance.mapMarkerColourPool[poolIndex].center_mainCol;
+					marker.button.targets[0].hoverColour = Utility.instance.mapMarkerColourPool[poolIndex].center_highlightCol;
+					marker.button.targets[1].restColour = Utility.instance.mapMarkerColourPool[poolIndex].mainCol;
+					marker.button.targets[1].hoverColour = Utility.instance.mapMarkerColourPool[poolIndex].highlightCol;
 					break;
 				}
 			}
@@ -183,22 +183,22 @@ public class GeneratedMap : MonoBehaviour
 
 	private void UpdateSliderFromCamera()
 	{
-		if (!(mapSlider == null) && !panningBlocked)
+		if (mapSlider != null && !panningBlocked)
 		{
 			Camera main = Camera.main;
-			if (!(main == null))
+			if (main != null)
 			{
 				// When the pan range has collapsed to one point, the slider sits in the middle and
 				// no divide by a zero range happens.
-				float num = (Mathf.Approximately(minPanX, maxPanX) ? 0.5f : Mathf.InverseLerp(minPanX, maxPanX, main.transform.position.x));
-				float num2 = Mathf.Clamp(sliderEdgeInset, 0f, 0.49f);
+				float cameraT = (Mathf.Approximately(minPanX, maxPanX) ? 0.5f : Mathf.InverseLerp(minPanX, maxPanX, main.transform.position.x));
+				float inset = Mathf.Clamp(sliderEdgeInset, 0f, 0.49f);
 				// Inverse of the mapping in OnMapSliderChanged, so setting the slider and reading
 				// it back give the same camera x.
-				float value = Mathf.InverseLerp(num2, 1f - num2, num);
+				float sliderValue = Mathf.InverseLerp(inset, 1f - inset, cameraT);
 				// Prevents the slider's change event from moving the camera back while it is only
 				// being synced to it.
 				_suppressSliderCallback = true;
-				mapSlider.value = value;
+				mapSlider.value = sliderValue;
 				_suppressSliderCallback = false;
 			}
 		}
@@ -207,38 +207,38 @@ public class GeneratedMap : MonoBehaviour
 	public void RecomputeCellPopIn()
 	{
 		Vector2Int currentRoomCoordinate = GridManager.Singleton.currentRoomCoordinate;
-		if (mapCells.TryGetValue(currentRoomCoordinate, out var value))
+		if (mapCells.TryGetValue(currentRoomCoordinate, out var currentCell))
 		{
 			// The current room starts fully popped in, so only its neighbours animate outward from
 			// it.
-			value.popInTracked = 1f;
+			currentCell.popInTracked = 1f;
 		}
-		int num = 1;
+		int steps = 1;
 		while (true)
 		{
-			Vector2Int key = currentRoomCoordinate + new Vector2Int(-num, 0);
-			if (!mapCells.TryGetValue(key, out var value2))
+			Vector2Int leftKey = currentRoomCoordinate + new Vector2Int(-steps, 0);
+			if (!mapCells.TryGetValue(leftKey, out var leftCell))
 			{
 				break;
 			}
-			value2.playSound = true;
-			// Negative start values stagger the pop-in: a cell num steps away waits num *
+			leftCell.playSound = true;
+			// Negative start values stagger the pop-in: a cell that many steps away waits steps *
 			// popInDelay of progress before it becomes visible. With popInDelay 0.2, the third
 			// cell left starts at -0.6.
-			value2.popInTracked = (0f - popInDelay) * (float)num;
-			num++;
+			leftCell.popInTracked = -popInDelay * steps;
+			steps++;
 		}
 		// Counts up from 1 and stops at the first missing coordinate to the right, so a gap in the
 		// row ends the chain just as on the left side.
-		for (num = 1; num > 0; num++)
+		for (steps = 1; steps > 0; steps++)
 		{
-			Vector2Int key2 = currentRoomCoordinate + new Vector2Int(num, 0);
-			if (!mapCells.TryGetValue(key2, out var value3))
+			Vector2Int rightKey = currentRoomCoordinate + new Vector2Int(steps, 0);
+			if (!mapCells.TryGetValue(rightKey, out var rightCell))
 			{
 				break;
 			}
-			value3.playSound = true;
-			value3.popInTracked = (0f - popInDelay) * (float)num;
+			rightCell.playSound = true;
+			rightCell.popInTracked = -popInDelay * steps;
 		}
 		// Passing subtract: false applies the starting scales at once without advancing the
 		// timers, so staggered cells begin at scale zero.
@@ -248,12 +248,12 @@ public class GeneratedMap : MonoBehaviour
 	public void UpdateAnimatedCells(bool subtract = true)
 	{
 		_animateCells = false;
-		bool flag = false;
-		float num = 0f;
+		bool playPopSound = false;
+		float popVolume = 0f;
 		foreach (KeyValuePair<Vector2Int, MapCell> mapCell in mapCells)
 		{
-			MapCell value = mapCell.Value;
-			if (value == null || value.go == null)
+			MapCell cell = mapCell.Value;
+			if (cell == null || cell.go == null)
 			{
 				continue;
 			}
@@ -261,35 +261,35 @@ public class GeneratedMap : MonoBehaviour
 			{
 				// Advances every cell by the same amount each frame, so the stagger set in
 				// RecomputeCellPopIn is kept as a fixed delay.
-				value.popInTracked += popInSpeed * Time.deltaTime;
+				cell.popInTracked += popInSpeed * Time.deltaTime;
 			}
-			float num2 = Mathf.Clamp(value.popInTracked, 0f, 1f);
-			if (num2 > 0f && value.playSound)
+			float progress = Mathf.Clamp(cell.popInTracked, 0f, 1f);
+			if (progress > 0f && cell.playSound)
 			{
-				flag = true;
-				value.playSound = false;
+				playPopSound = true;
+				cell.playSound = false;
 				// Volume falls by 0.1 per column away from the current room; the loudest cell that
 				// popped in this frame sets the one sound played. A cell 3 columns away gives 0.7.
-				float num3 = 1f - 0.1f * Mathf.Abs(mapCell.Key.x - GridManager.Singleton.currentRoomCoordinate.x);
-				if (num3 > num)
+				float volume = 1f - 0.1f * Mathf.Abs(mapCell.Key.x - GridManager.Singleton.currentRoomCoordinate.x);
+				if (volume > popVolume)
 				{
-					num = num3;
+					popVolume = volume;
 				}
 			}
 			// Keeps animating until every cell reaches exactly 1; values above 1 also count as
 			// unfinished, because popInTracked is never clamped when stored.
-			if (value.popInTracked != 1f)
+			if (cell.popInTracked != 1f)
 			{
 				_animateCells = true;
 			}
 			// The clamped 0..1 progress is eased, so the marker scale can briefly pass 1 before it
 			// settles.
-			float num4 = Utility.EaseOutBack(num2, 1f);
-			value.go.transform.localScale = Vector3.one * num4;
+			float scale = Utility.EaseOutBack(progress, 1f);
+			cell.go.transform.localScale = Vector3.one * scale;
 		}
-		if (flag && mapOpen)
+		if (playPopSound && mapOpen)
 		{
-			AudioManager.Singleton.Play("UI_Map_Propogate", Vector3.zero, num, 1f);
+			AudioManager.Singleton.Play("UI_Map_Propogate", Vector3.zero, popVolume, 1f);
 		}
 	}
 
@@ -340,29 +340,28 @@ public class GeneratedMap : MonoBehaviour
 			// avoiding a jump from the stale position.
 			if (lastMousePosition != Vector3.zero)
 			{
-				Vector3 vector = Utility.instance.GetMousePosition() - lastMousePosition;
-				float num;
+				Vector3 mouseDelta = Utility.instance.GetMousePosition() - lastMousePosition;
+				float worldPerPixel;
 				if (main.orthographic)
 				{
 					// Converts pixels to world units: the orthographic view width (size * aspect *
 					// 2) spread over the screen width. Max(1, …) avoids dividing by a zero width.
-					num = main.orthographicSize * main.aspect * 2f / (float)Mathf.Max(1, Screen.width);
+					worldPerPixel = main.orthographicSize * main.aspect * 2f / Mathf.Max(1, Screen.width);
 				}
 				else
 				{
-					float num2 = 1f;
-					num = num2 / (float)Mathf.Max(1, Screen.width);
+					worldPerPixel = 1f / Mathf.Max(1, Screen.width);
 				}
-				float num3 = main.transform.position.x - vector.x * num * panSpeed;
-				float num4 = Mathf.Clamp(num3, minPanX, maxPanX);
-				if (!Mathf.Approximately(num3, num4))
+				float targetX = main.transform.position.x - mouseDelta.x * worldPerPixel * panSpeed;
+				float clampedX = Mathf.Clamp(targetX, minPanX, maxPanX);
+				if (!Mathf.Approximately(targetX, clampedX))
 				{
 					// Past the bounds only part of the drag is applied: resistance 0.5 keeps the
 					// camera halfway between the raw and the clamped position, giving a
 					// rubber-band feel.
-					num3 = Mathf.Lerp(num3, num4, 1f - Mathf.Clamp01(outOfBoundsResistance));
+					targetX = Mathf.Lerp(targetX, clampedX, 1f - Mathf.Clamp01(outOfBoundsResistance));
 				}
-				main.transform.position = new Vector3(num3, main.transform.position.y, main.transform.position.z);
+				main.transform.position = new Vector3(targetX, main.transform.position.y, main.transform.position.z);
 			}
 			lastMousePosition = Utility.instance.GetMousePosition();
 		}
@@ -372,14 +371,14 @@ public class GeneratedMap : MonoBehaviour
 			{
 				lastMousePosition = Vector3.zero;
 			}
-			float num5 = main.transform.position.x;
-			float num6 = Mathf.Clamp(num5, minPanX, maxPanX);
-			if (!Mathf.Approximately(num5, num6))
+			float cameraX = main.transform.position.x;
+			float clampedX = Mathf.Clamp(cameraX, minPanX, maxPanX);
+			if (!Mathf.Approximately(cameraX, clampedX))
 			{
 				// When not dragging, an out-of-bounds camera eases back to the nearest bound over
 				// returnSmoothTime.
-				float num7 = Mathf.SmoothDamp(num5, num6, ref velX, returnSmoothTime);
-				main.transform.position = new Vector3(num7, main.transform.position.y, main.transform.position.z);
+				float easedX = Mathf.SmoothDamp(cameraX, clampedX, ref velX, returnSmoothTime);
+				main.transform.position = new Vector3(easedX, main.transform.position.y, main.transform.position.z);
 			}
 			else
 			{
@@ -392,7 +391,7 @@ public class GeneratedMap : MonoBehaviour
 
 	public void SetCurrentMapNode(int coordX, int coordY)
 	{
-		currentRoomWhiteBackground.localPosition = new Vector3((float)coordX * cellSpacing, (float)coordY * cellSpacing);
+		currentRoomWhiteBackground.localPosition = new Vector3(coordX * cellSpacing, coordY * cellSpacing);
 	}
 
 	public void ToggleMapZoom()
@@ -414,15 +413,13 @@ public class GeneratedMap : MonoBehaviour
 		RecomputeCellPopIn();
 		mapOpen = state;
 		mapStateAfterTransition = mapOpen;
-		bool active = !mapOpen;
-		bool active2 = mapOpen;
 		for (int i = 0; i < disableWhenMapOpen.Length; i++)
 		{
-			disableWhenMapOpen[i].SetActive(active);
+			disableWhenMapOpen[i].SetActive(!mapOpen);
 		}
 		for (int j = 0; j < enableWhenMapOpen.Length; j++)
 		{
-			enableWhenMapOpen[j].SetActive(active2);
+			enableWhenMapOpen[j].SetActive(mapOpen);
 		}
 		if (mapOpen)
 		{
@@ -430,13 +427,13 @@ public class GeneratedMap : MonoBehaviour
 			Camera main = Camera.main;
 			if (main != null && currentRoomWhiteBackground != null)
 			{
-				float num = currentRoomWhiteBackground.position.x;
-				num = Mathf.Clamp(num, minPanX, maxPanX);
+				float cameraX = currentRoomWhiteBackground.position.x;
+				cameraX = Mathf.Clamp(cameraX, minPanX, maxPanX);
 				// The camera is moved onto the current room only when the map menu is the active
 				// one; the bounds are still recalculated either way.
 				if (GameMenuManager.Singleton.GetCurrentMenu() == CurrentMenu.Map)
 				{
-					main.transform.position = new Vector3(num, main.transform.position.y, main.transform.position.z);
+					main.transform.position = new Vector3(cameraX, main.transform.position.y, main.transform.position.z);
 				}
 			}
 			lastMousePosition = Vector3.zero;
@@ -453,61 +450,61 @@ public class GeneratedMap : MonoBehaviour
 		}
 		else
 		{
-			bool flag = true;
-			float num = 0f;
-			float num2 = 0f;
+			bool firstCell = true;
+			float minX = 0f;
+			float maxX = 0f;
 			foreach (KeyValuePair<Vector2Int, MapCell> mapCell in mapCells)
 			{
-				if (mapCell.Value != null && !(mapCell.Value.go == null))
+				if (mapCell.Value != null && mapCell.Value.go != null)
 				{
 					float x = mapCell.Value.go.transform.position.x;
-					if (flag)
+					if (firstCell)
 					{
-						num = (num2 = x);
-						flag = false;
+						minX = (maxX = x);
+						firstCell = false;
 						continue;
 					}
-					if (x < num)
+					if (x < minX)
 					{
-						num = x;
+						minX = x;
 					}
-					if (x > num2)
+					if (x > maxX)
 					{
-						num2 = x;
+						maxX = x;
 					}
 				}
 			}
 			// Adds half a cell on each side, scaled by the parent's world scale, so the outer
 			// markers are fully in view and not cut at their centres.
-			float num3 = Mathf.Abs(generatedMapNodesParent.lossyScale.x) * (cellSpacing * 0.5f);
-			contentMinWorldX = num - num3;
-			contentMaxWorldX = num2 + num3;
+			float halfCell = Mathf.Abs(generatedMapNodesParent.lossyScale.x) * (cellSpacing * 0.5f);
+			contentMinWorldX = minX - halfCell;
+			contentMaxWorldX = maxX + halfCell;
 		}
 		Camera main = Camera.main;
 		// Non-orthographic cameras use the fixed viewHalfWidth, because no frustum width is
 		// computed here.
-		float num4 = ((main != null && main.orthographic) ? (main.orthographicSize * main.aspect) : Mathf.Max(0f, viewHalfWidth));
-		float num5 = contentMinWorldX - boundsPadding;
-		float num6 = contentMaxWorldX + boundsPadding;
+		float halfViewWidth = ((main != null && main.orthographic) ? (main.orthographicSize * main.aspect) : Mathf.Max(0f, viewHalfWidth));
+		float left = contentMinWorldX - boundsPadding;
+		float right = contentMaxWorldX + boundsPadding;
 		// If the content fits in the view, both pan limits are set to its centre and the camera is
 		// locked there instead of given an inverted range.
-		if (num6 - num5 <= 2f * num4 + 0.0001f)
+		if (right - left <= 2f * halfViewWidth + 0.0001f)
 		{
-			float num7 = 0.5f * (num5 + num6);
-			minPanX = (maxPanX = num7);
+			float centre = 0.5f * (left + right);
+			minPanX = (maxPanX = centre);
 		}
 		else
 		{
-			minPanX = num5 + num4;
-			maxPanX = num6 - num4;
+			minPanX = left + halfViewWidth;
+			maxPanX = right - halfViewWidth;
 		}
 		if (main != null && GameMenuManager.Singleton.GetCurrentMenu() == CurrentMenu.Map)
 		{
-			float x2 = main.transform.position.x;
-			float num8 = Mathf.Clamp(x2, minPanX, maxPanX);
-			if (!Mathf.Approximately(x2, num8))
+			float cameraX = main.transform.position.x;
+			float clampedX = Mathf.Clamp(cameraX, minPanX, maxPanX);
+			if (!Mathf.Approximately(cameraX, clampedX))
 			{
-				main.transform.position = new Vector3(num8, main.transform.position.y, main.transform.position.z);
+				main.transform.position = new Vector3(clampedX, main.transform.position.y, main.transform.position.z);
 			}
 		}
 		velX = 0f;

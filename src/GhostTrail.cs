@@ -51,19 +51,19 @@ public class GhostTrail : MonoBehaviour
 		rotationHistory = new List<Quaternion>();
 		for (int j = 0; j < trailCount; j++)
 		{
-			positionHistory.Add(base.transform.position);
-			rotationHistory.Add(base.transform.rotation);
+			positionHistory.Add(transform.position);
+			rotationHistory.Add(transform.rotation);
 		}
 		for (int k = 0; k < trailCount; k++)
 		{
-			GameObject obj = new GameObject("GhostTrail_" + k);
-			obj.transform.parent = base.transform;
-			obj.transform.localScale = new Vector3(1f, 1f, 1f);
-			SpriteRenderer spriteRenderer = obj.AddComponent<SpriteRenderer>();
+			GameObject copy = new GameObject("GhostTrail_" + k);
+			copy.transform.parent = transform;
+			copy.transform.localScale = new Vector3(1f, 1f, 1f);
+			SpriteRenderer spriteRenderer = copy.AddComponent<SpriteRenderer>();
 			spriteRenderer.sprite = mainRenderer.sprite;
 			spriteRenderer.sortingLayerID = mainRenderer.sortingLayerID;
 			spriteRenderer.sortingOrder = mainRenderer.sortingOrder - (k + 1);
-			spriteRenderer.gameObject.layer = base.gameObject.layer;
+			spriteRenderer.gameObject.layer = gameObject.layer;
 			spriteRenderer.maskInteraction = mainRenderer.maskInteraction;
 			Color color = mainRenderer.color * trailTint;
 			if (useTintAsMainColour)
@@ -73,7 +73,7 @@ public class GhostTrail : MonoBehaviour
 			color.a *= initalScale;
 			// Each older trail copy is trailDecay less opaque, floored at zero; with initalScale
 			// 0.5, decay 0.2 and alpha 1, the copies get 0.5, 0.3 and 0.1.
-			color.a -= trailDecay * (float)k;
+			color.a -= trailDecay * k;
 			if (color.a < 0f)
 			{
 				color.a = 0f;
@@ -85,7 +85,7 @@ public class GhostTrail : MonoBehaviour
 		previousSprite = mainRenderer.sprite;
 		for (int l = 0; l < spriteChildren.Count; l++)
 		{
-			spriteChildren[l].transform.position = base.transform.position;
+			spriteChildren[l].transform.position = transform.position;
 		}
 	}
 
@@ -116,16 +116,16 @@ public class GhostTrail : MonoBehaviour
 		else if (mainRenderer.color != previousCol)
 		{
 			previousCol = mainRenderer.color;
-			Color color2 = mainRenderer.color * trailTint;
-			color2.a *= initalScale;
+			Color color = mainRenderer.color * trailTint;
+			color.a *= initalScale;
 			for (int k = 0; k < spriteChildren.Count; k++)
 			{
-				color2.a -= (k > 0) ? trailDecay : 0f;
-				if (color2.a < 0f)
+				color.a -= (k > 0) ? trailDecay : 0f;
+				if (color.a < 0f)
 				{
-					color2.a = 0f;
+					color.a = 0f;
 				}
-				spriteChildren[k].color = color2;
+				spriteChildren[k].color = color;
 			}
 		}
 		// Samples the transform only every frameDelay fixed steps; with frameDelay 0 or 1 it
@@ -141,12 +141,12 @@ public class GhostTrail : MonoBehaviour
 		}
 		// Newest pose at index 0, with the list trimmed to trailCount, so copy l lags l + 1
 		// samples behind.
-		positionHistory.Insert(0, base.transform.position);
+		positionHistory.Insert(0, transform.position);
 		if (positionHistory.Count > trailCount)
 		{
 			positionHistory.RemoveAt(positionHistory.Count - 1);
 		}
-		rotationHistory.Insert(0, base.transform.rotation);
+		rotationHistory.Insert(0, transform.rotation);
 		if (rotationHistory.Count > trailCount)
 		{
 			rotationHistory.RemoveAt(rotationHistory.Count - 1);

@@ -17,21 +17,21 @@ public class GridCell : MonoBehaviour
 
 	private void OnValidate()
 	{
-		SpriteRenderer component = GetComponent<SpriteRenderer>();
-		if (component == null)
+		SpriteRenderer spriteRenderer = GetComponent<SpriteRenderer>();
+		if (spriteRenderer == null)
 		{
 			return;
 		}
-		GridManager componentInParent = GetComponentInParent<GridManager>();
-		if (!(componentInParent == null) && !(componentInParent.roomTypes == null) && componentInParent.roomTypes.types != null)
+		GridManager gridManager = GetComponentInParent<GridManager>();
+		if (gridManager != null && gridManager.roomTypes != null && gridManager.roomTypes.types != null)
 		{
-			if ((int)roomType >= componentInParent.roomTypes.types.Length)
+			if ((int)roomType >= gridManager.roomTypes.types.Length)
 			{
 				Debug.LogWarning("roomType index out of bounds");
 			}
 			else
 			{
-				component.color = componentInParent.roomTypes.types[(int)roomType].mapCenter;
+				spriteRenderer.color = gridManager.roomTypes.types[(int)roomType].mapCenter;
 			}
 		}
 	}

@@ -30,10 +30,8 @@ public class GridManager : MonoBehaviour
 	private void Awake()
 	{
 		Singleton = this;
-		GridCell[] componentsInChildren = base.transform.GetComponentsInChildren<GridCell>();
-		bool flag = true;
-		GridCell[] array = componentsInChildren;
-		foreach (GridCell gridCell in array)
+		bool firstCell = true;
+		foreach (GridCell gridCell in transform.GetComponentsInChildren<GridCell>())
 		{
 			Vector3 localPosition = gridCell.transform.localPosition;
 			// Grid keys come from local positions rounded to whole units, so cells must sit on
@@ -58,10 +56,10 @@ public class GridManager : MonoBehaviour
 			}
 			// Only the first cell found is set unlocked; the other cells keep RoomSaveData's
 			// default for locked.
-			if (flag)
+			if (firstCell)
 			{
 				gridDictionary[key].saveData.locked = false;
-				flag = false;
+				firstCell = false;
 			}
 		}
 	}
@@ -73,7 +71,7 @@ public class GridManager : MonoBehaviour
 
 	public void LoadSave()
 	{
-		int num = 0;
+		int furthestUnlockedX = 0;
 		SaveRoomArgument saveRoomArgument = SaveManager.Load(Utility.instance.savePath);
 		if (saveRoomArgument.gridDictionary.Count <= 0)
 		{
@@ -87,15 +85,15 @@ public class GridManager : MonoBehaviour
 				RoomSaveData value = item.Value;
 				// Resumes at the furthest unlocked column, with y always 0; column 0 is the
 				// default when all saved x are negative or locked.
-				if (!value.locked && item.Key.x > num)
+				if (!value.locked && item.Key.x > furthestUnlockedX)
 				{
-					num = item.Key.x;
+					furthestUnlockedX = item.Key.x;
 				}
 				// Every saved key must exist in the scene grid, or the indexer throws.
 				gridDictionary[key].saveData = value;
 			}
 		}
-		currentRoomCoordinate.x = num;
+		currentRoomCoordinate.x = furthestUnlockedX;
 		currentRoomCoordinate.y = 0;
 		Object.FindFirstObjectByType<CameraMovement>().previousCell = currentRoomCoordinate;
 		GeneratedMap.Singleton.StartAfterSaveLoaded();
@@ -105,7 +103,7 @@ public class GridManager : MonoBehaviour
 
 	public void EvaluateWinConditions()
 	{
-		if (!(gridDictionary[currentRoomCoordinate].loadedObject == null) && !(gridDictionary[currentRoomCoordinate].loadedObject.GetComponentInChildren<WinConfigurations>() == null))
+		if (gridDictionary[currentRoomCoordinate].loadedObject != null && gridDictionary[currentRoomCoordinate].loadedObject.GetComponentInChildren<WinConfigurations>() != null)
 		{
 			gridDictionary[currentRoomCoordinate].loadedObject.GetComponentInChildren<WinConfigurations>().EvaluateWinConditions();
 		}
@@ -166,10 +164,10 @@ public class GridManager : MonoBehaviour
 		// Assumes LoadSurroundingRooms has just loaded this room and that it has a
 		// RoomConfiguration.
 		roomBackgroundColourToChange.color = gridDictionary[currentRoomCoordinate].loadedObject.GetComponentInChildren<RoomConfiguration>().backgroundColour;
-		Pickup[] componentsInChildren = gridDictionary[currentRoomCoordinate].loadedObject.transform.GetComponentsInChildren<Pickup>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Pickup[] pickups = gridDictionary[currentRoomCoordinate].loadedObject.transform.GetComponentsInChildren<Pickup>();
+		for (int i = 0; i < pickups.Length; i++)
 		{
-			componentsInChildren[i].SortSpriteLayerByY(componentsInChildren[i].GetMovingSurfaceOffset());
+			pickups[i].SortSpriteLayerByY(pickups[i].GetMovingSurfaceOffset());
 		}
 		if (gridDictionary[currentRoomCoordinate].loadedObject.GetComponentInChildren<WinConfigurations>() == null)
 		{
@@ -211,7 +209,7 @@ public class GridManager : MonoBehaviour
 
 	private void LoadSurroundingRooms()
 	{
-		HashSet<Vector2Int> hashSet = new HashSet<Vector2Int>();
+		HashSet<Vector2Int> roomsToKeep = new HashSet<Vector2Int>();
 		// Both loops run once, so only the current room is loaded and every other loaded room is
 		// unloaded.
 		for (int i = 0; i < 1; i++)
@@ -220,17 +218,17 @@ public class GridManager : MonoBehaviour
 			{
 				int x = currentRoomCoordinate.x + i;
 				int y = currentRoomCoordinate.y + j;
-				Vector2Int vector2Int = new Vector2Int(x, y);
-				if (gridDictionary.ContainsKey(vector2Int))
+				Vector2Int coordinate = new Vector2Int(x, y);
+				if (gridDictionary.ContainsKey(coordinate))
 				{
-					hashSet.Add(vector2Int);
-					LoadRoom(vector2Int);
+					roomsToKeep.Add(coordinate);
+					LoadRoom(coordinate);
 				}
 			}
 		}
 		foreach (Vector2Int loadedRoom in loadedRooms)
 		{
-			if (!hashSet.Contains(loadedRoom) && gridDictionary.ContainsKey(loadedRoom))
+			if (!roomsToKeep.Contains(loadedRoom) && gridDictionary.ContainsKey(loadedRoom))
 			{
 				GridCell gridCell = gridDictionary[loadedRoom];
 				if (gridCell.loaded && gridCell.loadedObject != null)
@@ -241,6 +239,6 @@ public class GridManager : MonoBehaviour
 				gridCell.loadedObject = null;
 			}
 		}
-		loadedRooms = hashSet;
+		loadedRooms = roomsToKeep;
 	}
 }
