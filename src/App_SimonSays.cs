@@ -148,7 +148,7 @@ public class App_SimonSays : MonoBehaviour
 					correctSets++;
 
 					// The bar width is the fraction of rounds cleared, e.g. 3 of 10 gives 0.3.
-					barToScale.localScale = new Vector3((float)correctSets / (float)maxCorrectSets, 1f, 1f);
+					barToScale.localScale = new Vector3((float)correctSets / maxCorrectSets, 1f, 1f);
 
 					sequenceIndex = -1;
 					flashLengthTracked = -flashLength * 0.5f;

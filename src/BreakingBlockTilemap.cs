@@ -50,32 +50,32 @@ public class BreakingBlockTilemap : MonoBehaviour
             // and is cleared at 0.45 s.
             float progress = 1f - (timeLeft / breakTime);
 
-            Vector3Int cell3 = new Vector3Int(pos.x, pos.y, 0);
+            Vector3Int cell = new Vector3Int(pos.x, pos.y, 0);
 
             if (progress > 0.66f)
             {
                 // The sound plays only when the tile actually changes, so each stage sounds once.
-                if (tilemap.GetTile(cell3) != breakingBlockTileCrumble)
+                if (tilemap.GetTile(cell) != breakingBlockTileCrumble)
                 {
                     audioManager.Play("Gameboy_RockCrumble");
                 }
 
-                tilemap.SetTile(cell3, breakingBlockTileCrumble);
+                tilemap.SetTile(cell, breakingBlockTileCrumble);
             }
             else if (progress > 0.33f)
             {
-                if (tilemap.GetTile(cell3) != breakingBlockTileCrack)
+                if (tilemap.GetTile(cell) != breakingBlockTileCrack)
                 {
                     audioManager.Play("Gameboy_RockCrumble");
                 }
 
-                tilemap.SetTile(cell3, breakingBlockTileCrack);
+                tilemap.SetTile(cell, breakingBlockTileCrack);
             }
 
             if (timeLeft <= 0f)
             {
                 audioManager.Play("Gameboy_RockCrumble");
-                tilemap.SetTile(cell3, null);
+                tilemap.SetTile(cell, null);
                 toRemove.Add(pos);
             }
             else

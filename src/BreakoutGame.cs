@@ -128,22 +128,21 @@ public class BreakoutGame : MonoBehaviour
 
         gameIsPlaying = true;
 
-        SimpleSinWave[] s = ball.GetComponentsInChildren<SimpleSinWave>();
-        foreach(var t in s)
+        foreach (var sinWave in ball.GetComponentsInChildren<SimpleSinWave>())
         {
-            t.enabled = false;
+            sinWave.enabled = false;
         }
 
         ball.GetComponentInChildren<Rotator>().enabled = true;
         // Puts the x offset at 0.2 to 0.4 against y = 1. For example, 0.3 gives about 17° off
         // vertical.
-        float angle = Random.Range(0.2f, 0.4f);
+        float xOffset = Random.Range(0.2f, 0.4f);
 
         // The draw runs from 0 to 99, so values 51 to 99 go left, which is 49 launches in 100.
         if (Random.Range(0, 100) > 50)
-            angle = -angle;
+            xOffset = -xOffset;
 
-        Vector2 dir = new Vector2(angle, 1);
+        Vector2 dir = new Vector2(xOffset, 1);
         dir.Normalize();
         // FixedUpdate rescales this to ballSpeed on the next physics step.
         ballRb.linearVelocity = dir * 10;
@@ -166,10 +165,9 @@ public class BreakoutGame : MonoBehaviour
 
         InstantSetAllTiles(true);
 
-        SimpleSinWave[] s = ball.GetComponentsInChildren<SimpleSinWave>();
-        foreach (var t in s)
+        foreach (var sinWave in ball.GetComponentsInChildren<SimpleSinWave>())
         {
-            t.enabled = true;
+            sinWave.enabled = true;
         }
 
         ball.GetComponentInChildren<Rotator>().enabled = false;
@@ -201,17 +199,17 @@ public class BreakoutGame : MonoBehaviour
         }
 
         // Clamps the paddle to ±6.91 local x after its velocity has been applied.
-        float k = paddle.transform.localPosition.x;
-        if (k < -6.91f)
+        float paddleX = paddle.transform.localPosition.x;
+        if (paddleX < -6.91f)
         {
-            k = -6.91f;
+            paddleX = -6.91f;
         }
-        else if (k > 6.91f)
+        else if (paddleX > 6.91f)
         {
-            k = 6.91f;
+            paddleX = 6.91f;
         }
 
-        paddle.transform.localPosition = new Vector3(k, paddle.transform.localPosition.y, paddle.transform.localPosition.z);
+        paddle.transform.localPosition = new Vector3(paddleX, paddle.transform.localPosition.y, paddle.transform.localPosition.z);
 
         // After the stone breaks the paddle still moves, but there is no ball to lose.
         if (SaveManager.computerBreakoutStoneBroken == true)

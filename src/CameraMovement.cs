@@ -69,7 +69,7 @@ public class CameraMovement : MonoBehaviour
     {
         // Ratio of normal to current size, so a base size of 10 zoomed to 2 gives 5; it is 1 when
         // not zoomed.
-        return originalSize / (float)GetComponent<Camera>().orthographicSize;
+        return originalSize / GetComponent<Camera>().orthographicSize;
     }
 
     public void EnableZoomedMode(float camSize, Vector3 camPosition, ZoomedInterface _zoomedInterface)

@@ -178,7 +178,7 @@ public class ComputerAppManager : MonoBehaviour
     {
         // The previous value is held so the music is only touched on the frame allowKeyMusic
         // actually flips.
-        bool allowKeyMusicCheck = allowKeyMusic;
+        bool wasKeyMusicAllowed = allowKeyMusic;
 
         if (prevKeyState != SaveManager.keyComputer || prevKeyCageState != SaveManager.keyCageBrokenComputer)
         {
@@ -193,7 +193,7 @@ public class ComputerAppManager : MonoBehaviour
             }
         }
 
-        if (allowKeyMusicCheck != allowKeyMusic)
+        if (wasKeyMusicAllowed != allowKeyMusic)
         {
             EnableOrDisableKeyMusic();
         }

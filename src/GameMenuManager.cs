@@ -120,33 +120,33 @@ public class GameMenuManager : MonoBehaviour
     {
         this.currentMenu = currentMenu;
 
-        bool eomap = false;
-        bool eosettings = false;
+        bool showMapObjects = false;
+        bool showSettingsObjects = false;
 
         if(currentMenu == CurrentMenu.Map)
         {
             // Map-only objects stay hidden when there is no generated map.
             if(GeneratedMap.Singleton != null)
             {
-                eomap = true;
+                showMapObjects = true;
                 GeneratedMap.Singleton.RecomputeCellPopIn();
             }
         }
 
         if(currentMenu == CurrentMenu.Settings)
         {
-            eosettings = true;
+            showSettingsObjects = true;
             RecomputeSettingsPopIn();
         }
 
         for (int i = 0; i < onlyEnableOnMap.Length; i++)
         {
-            onlyEnableOnMap[i].SetActive(eomap);
+            onlyEnableOnMap[i].SetActive(showMapObjects);
         }
 
         for (int i = 0; i < onlyEnableOnSettings.Length; i++)
         {
-            onlyEnableOnSettings[i].SetActive(eosettings);
+            onlyEnableOnSettings[i].SetActive(showSettingsObjects);
         }
 
         // The menu enum value indexes menuScreenCameraPositions, so the array order must match
@@ -329,7 +329,7 @@ public class GameMenuManager : MonoBehaviour
 
     public void UpdateSettingsAnimatedCells(bool subtract = true)
     {
-        bool animationFrame = false;
+        bool playPopSound = false;
 
         foreach (SettingItem item in settingMenuElements)
         {
@@ -348,7 +348,7 @@ public class GameMenuManager : MonoBehaviour
                 // item.
                 if (t > 0 && item.playSound)
                 {
-                    animationFrame = true;
+                    playPopSound = true;
                     item.playSound = false;
                 }
 
@@ -365,7 +365,7 @@ public class GameMenuManager : MonoBehaviour
             }
         }
 
-        if(animationFrame)
+        if(playPopSound)
         {
             AudioManager.Singleton.Play("UI_Map_Propogate");
         }

@@ -120,7 +120,7 @@ public class Gameboy : ZoomedInterface
 
         // The progress bar's active state is used as the "game running" flag; everything below
         // needs a started game.
-        if(!(levelProgressBar.activeSelf))
+        if(!levelProgressBar.activeSelf)
         {
             return;
         }
@@ -165,7 +165,7 @@ public class Gameboy : ZoomedInterface
     public void SpawnLevel()
     {
         // Progress bar counts the current level as done, e.g. index 2 of 5 levels scales to 0.6.
-        levelProgressToScale.localScale = new Vector3((float)(levelIndex + 1) /(float)(levels.Length), 1f, 1f);
+        levelProgressToScale.localScale = new Vector3((float)(levelIndex + 1) / levels.Length, 1f, 1f);
 
 
         if (currentLevel != null)

@@ -367,12 +367,12 @@ public class OrderedRegion : MonoBehaviour
         int n = Mathf.Max(0, reserveSlots);
         // The slots are centered on the region. For n=4 and gap=1 they sit at -1.5, -0.5, 0.5 and
         // 1.5.
-        float centerIndex = (n > 0) ? (-(n - 1) * 0.5f * gap) : 0f; // centered along axis
+        float firstSlotOffset = (n > 0) ? (-(n - 1) * 0.5f * gap) : 0f; // centered along axis
         pickups.Clear();
         pickups.Capacity = n;
         for (int i = 0; i < n; i++)
         {
-            float axisOffset = centerIndex + i * gap;
+            float axisOffset = firstSlotOffset + i * gap;
             pickups.Add(new PickupNullable { pickup = null, axisOffset = axisOffset });
         }
     }
@@ -462,30 +462,28 @@ public class OrderedRegion : MonoBehaviour
             if (p != null) children.Add(p);
         }
 
-        bool heldDropped = true;
-
         // The held pickup is not yet a child, so it is added as a placeholder. This only happens
         // when the LockSpot would accept its index, so a rejected piece opens no gap.
-        if (heldPickup != null && heldDropped && !children.Contains(heldPickup))
+        if (heldPickup != null && !children.Contains(heldPickup))
         {
             LockSpot lockSpot = GetComponent<LockSpot>();
 
-            bool pickupStillInRange = true;
+            bool spotAcceptsHeld = true;
 
             if (lockSpot != null && lockSpot.onlyAcceptSpecificPickups)
             {
-                pickupStillInRange = false;
+                spotAcceptsHeld = false;
                 for (int i = 0; i < lockSpot.pickupIndiciesToAccept.Length; i++)
                 {
                     if (heldPickup.index == lockSpot.pickupIndiciesToAccept[i])
                     {
-                        pickupStillInRange = true;
+                        spotAcceptsHeld = true;
                         break;
                     }
                 }
             }
 
-            if(pickupStillInRange)
+            if(spotAcceptsHeld)
                 children.Add(heldPickup);
         }
 
@@ -563,25 +561,25 @@ public class OrderedRegion : MonoBehaviour
             // cursor. The resting pieces then take whatever slots remain.
             if (heldPickup != null)
             {
-                bool pickupStillInRange = true;
+                bool spotAcceptsHeld = true;
 
                 if(lockSpot != null)
                 {
                     if (lockSpot.onlyAcceptSpecificPickups)
                     {
-                        pickupStillInRange = false;
+                        spotAcceptsHeld = false;
                         for (int i = 0; i < lockSpot.pickupIndiciesToAccept.Length; i++)
                         {
                             if (heldPickup.index == lockSpot.pickupIndiciesToAccept[i])
                             {
-                                pickupStillInRange = true;
+                                spotAcceptsHeld = true;
                                 break;
                             }
                         }
                     }
                 }
 
-                if (pickupStillInRange)
+                if (spotAcceptsHeld)
                     AssignToNearestEmptySlot(heldPickup);
             }
 
@@ -610,28 +608,26 @@ public class OrderedRegion : MonoBehaviour
             if (p != null) kids.Add(p);
         }
 
-        bool heldDropped = true;
-
-        if (heldPickup != null && heldDropped && !kids.Contains(heldPickup))
+        if (heldPickup != null && !kids.Contains(heldPickup))
         {
             lockSpot = GetComponent<LockSpot>();
 
-            bool pickupStillInRange = true;
+            bool spotAcceptsHeld = true;
 
             if (lockSpot != null && lockSpot.onlyAcceptSpecificPickups)
             {
-                pickupStillInRange = false;
+                spotAcceptsHeld = false;
                 for (int i = 0; i < lockSpot.pickupIndiciesToAccept.Length; i++)
                 {
                     if (heldPickup.index == lockSpot.pickupIndiciesToAccept[i])
                     {
-                        pickupStillInRange = true;
+                        spotAcceptsHeld = true;
                         break;
                     }
                 }
             }
 
-            if (pickupStillInRange)
+            if (spotAcceptsHeld)
                 kids.Add(heldPickup);
         }
 

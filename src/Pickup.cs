@@ -284,11 +284,11 @@ public class Pickup : MonoBehaviour
                 snappingTargetTowardsMin = !snappingTargetTowardsMin;
                 if (snappingTargetTowardsMin)
                 {
-                    AudioManager.Singleton.Play(snapMinSound, default(Vector3), 1, 1);
+                    AudioManager.Singleton.Play(snapMinSound, Vector3.zero, 1, 1);
                 }
                 else
                 {
-                    AudioManager.Singleton.Play(snapMaxSound, default(Vector3), 1, 1);
+                    AudioManager.Singleton.Play(snapMaxSound, Vector3.zero, 1, 1);
                 }
             }
 
@@ -326,29 +326,29 @@ public class Pickup : MonoBehaviour
 
             //Clamp the new X value if it isn't within the right Bounds, unless the X axis is locked.
             //Same for Y.
-            float xChange = transform.position.x;
-            float yChange = transform.position.y;
+            float clampedX = transform.position.x;
+            float clampedY = transform.position.y;
 
             // A locked axis is skipped because its position already equals both bounds.
             if (transform.position.x > maxX && !disableXAxis)
             {
-                xChange = maxX;
+                clampedX = maxX;
             }
             else if (transform.position.x < minX && !disableXAxis)
             {
-                xChange = minX;
+                clampedX = minX;
             }
 
             if (transform.position.y > maxY && !disableYAxis)
             {
-                yChange = maxY;
+                clampedY = maxY;
             }
             else if (transform.position.y < minY && !disableYAxis)
             {
-                yChange = minY;
+                clampedY = minY;
             }
 
-            transform.position = new Vector3(xChange, yChange, transform.position.z);
+            transform.position = new Vector3(clampedX, clampedY, transform.position.z);
         }
 
 

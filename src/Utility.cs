@@ -118,7 +118,7 @@ public class Utility : MonoBehaviour
     /// </summary>
     public Vector3 GetMousePosition()
     {
-        Vector3 posi = Input.mousePosition;
+        Vector3 mousePosition = Input.mousePosition;
 
         
         
@@ -151,10 +151,10 @@ public class Utility : MonoBehaviour
         }
         
         // Adjust the mouse position
-        posi.x -= marginX;
-        posi.y -= marginY;
+        mousePosition.x -= marginX;
+        mousePosition.y -= marginY;
 
-        return posi;
+        return mousePosition;
     }
 
 
@@ -170,8 +170,8 @@ public class Utility : MonoBehaviour
         // Calculate the scaling of the RenderTexture
         float screenWidth = Screen.width;
         float screenHeight = Screen.height;
-        float cameraScaleX = (float)cameraTexture.width / screenWidth;
-        float cameraScaleY = (float)cameraTexture.height / screenHeight;
+        float cameraScaleX = cameraTexture.width / screenWidth;
+        float cameraScaleY = cameraTexture.height / screenHeight;
         
         // anchors min=0 max=1, so should cover the full window
         cameraScaleX *= screenWidth / (outputRect.rect.width * canvas.transform.localScale.x);
