@@ -146,23 +146,23 @@ public class GeneratedMap : MonoBehaviour
 
 	public void UpdateMapMarkerVisual(Vector2Int coordinate, GridCell cellData)
 	{
-		if (!mapCells.TryGetValue(coordinate, out var marker) || marker == null || marker.go == null)
+		if (!mapCells.TryGetValue(coordinate, out var mapCell) || mapCell == null || mapCell.go == null)
 		{
 			return;
 		}
-		marker.go.transform.localPosition = new Vector3(coordinate.x * cellSpacing, coordinate.y * cellSpacing);
-		if (marker.mapNode != null)
+		mapCell.go.transform.localPosition = new Vector3(coordinate.x * cellSpacing, coordinate.y * cellSpacing);
+		if (mapCell.mapNode != null)
 		{
-			marker.mapNode.SetOriginalPosition(marker.go.transform.localPosition, coordinate);
+			mapCell.mapNode.SetOriginalPosition(mapCell.go.transform.localPosition, coordinate);
 		}
-		if (marker.button != null)
+		if (mapCell.button != null)
 		{
-			marker.button.disabled = cellData.saveData.locked;
-			marker.button.targets[0].restColour = Utility.instance.roomTypes.types[(int)cellData.roomType].mapCenter;
-			marker.button.targets[0].hoverColour = Utility.instance.roomTypes.types[(int)cellData.roomType].mapCenter_hovered;
-			marker.button.targets[1].restColour = Utility.instance.roomTypes.types[(int)cellData.roomType].mapBackground;
-			marker.button.targets[1].hoverColour = Utility.instance.roomTypes.types[(int)cellData.roomType].mapBackground_hovered;
-			// Any single completed win switches the marker from room-type colours to pool colours.
+			mapCell.button.disabled = cellData.saveData.locked;
+			mapCell.button.targets[0].restColour = Utility.instance.roomTypes.types[(int)cellData.roomType].mapCenter;
+			mapCell.button.targets[0].hoverColour = Utility.instance.roomTypes.types[(int)cellData.roomType].mapCenter_hovered;
+			mapCell.button.targets[1].restColour = Utility.instance.roomTypes.types[(int)cellData.roomType].mapBackground;
+			mapCell.button.targets[1].hoverColour = Utility.instance.roomTypes.types[(int)cellData.roomType].mapBackground_hovered;
+			// Any single completed win switches the mapCell from room-type colours to pool colours.
 			for (int i = 0; i < cellData.saveData.winsCompleted.Length; i++)
 			{
 				if (cellData.saveData.winsCompleted[i])
@@ -171,10 +171,10 @@ public class GeneratedMap : MonoBehaviour
 					// columns cycle through the pool; x must be non-negative or the modulo gives a
 					// negative index.
 					int poolIndex = coordinate.x % Utility.instance.mapMarkerColourPool.Length;
-					marker.button.targets[0].restColour = Utility.instance.mapMarkerColourPool[poolIndex].center_mainCol;
-					marker.button.targets[0].hoverColour = Utility.instance.mapMarkerColourPool[poolIndex].center_highlightCol;
-					marker.button.targets[1].restColour = Utility.instance.mapMarkerColourPool[poolIndex].mainCol;
-					marker.button.targets[1].hoverColour = Utility.instance.mapMarkerColourPool[poolIndex].highlightCol;
+					mapCell.button.targets[0].restColour = Utility.instance.mapMarkerColourPool[poolIndex].center_mainCol;
+					mapCell.button.targets[0].hoverColour = Utility.instance.mapMarkerColourPool[poolIndex].center_highlightCol;
+					mapCell.button.targets[1].restColour = Utility.instance.mapMarkerColourPool[poolIndex].mainCol;
+					mapCell.button.targets[1].hoverColour = Utility.instance.mapMarkerColourPool[poolIndex].highlightCol;
 					break;
 				}
 			}
